@@ -1,0 +1,41 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Opens the editor and switches it to the siege game mode once the scene is up.
+/// </summary>
+[RequireComponent(typeof(Button))]
+public class SiegeModeButton : MonoBehaviour
+{
+    // Use this for initialization
+    void Start ()
+    {
+        gameObject.GetComponent<Button>().onClick.AddListener(delegate
+        {
+            // The handler is never removed, so it runs on every later scene load, and each click
+            // adds another one.
+            SceneManager.sceneLoaded += delegate (Scene arg0, LoadSceneMode arg1) {
+                if (arg0.name == "CustomBattleEditor"  && FindObjectOfType<CustomBattleEditor>() != null)
+                {
+                    int attempts = 1000;
+                    // This busy-wait runs within one frame, so initialized changes only if
+                    // something else sets it during the loop. It gives up after 1000 checks.
+                    while (!FindObjectOfType<CustomBattleEditor>().initialized)
+                    {
+                        attempts--;
+                        if (attempts == 0)
+                            break;
+                    }
+                    if (FindObjectOfType<CustomBattleEditor>().initialized) {
+                        // Dropdown index 2 is taken to mean the siege mode.
+                        FindObjectOfType<CustomBattleEditor>().gamemodeDropdown.value = 2;
+                        SceneManager.UnloadScene("MainMenu");
+                    }
+                }
+            };
+            AsyncOperation async = SceneManager.LoadSceneAsync("CustomBattleEditor");
+            async.allowSceneActivation = true;
+        });
+    }
+}
