@@ -31,7 +31,7 @@ public class Conquest_UnitManager : UnitManager {
                 // The ray starts at height 100 and reaches 1000 downward, so ground anywhere
                 // between 100 and -900 can supply the height.
                 Ray ray = new Ray(new Vector3(x, 100, z), Vector3.down);
-                if (Physics.Raycast(ray, out hit, 1000, LayerMask.NameToLayer("TerrainPlane")))
+                if (Physics.Raycast(ray, out hit, 1000, 1 << LayerMask.NameToLayer("TerrainPlane")))
                     y = hit.point.y;
 
                 targetPointsAroundFlags[i, j] = new Vector3(x, y, z);
@@ -59,7 +59,7 @@ public class Conquest_UnitManager : UnitManager {
                 try {
                     // Units carrying Empty_AI are left out of the team totals but still get jobs.
                     if (units[i].GetComponent<Empty_AI>() == null) {
-                        if (units[i].unitType == Unit.UnitType.blue)
+                        if (units[i].unitType == Unit.UnitType.Blue)
                             blue++;
                         else
                             red++;
@@ -174,7 +174,7 @@ public class Conquest_UnitManager : UnitManager {
         //get required flags owner type
         ConquestFlag.Owner requiredOwner = ConquestFlag.Owner.Red;
         // Any type other than blue counts as red.
-        if (type == Unit.UnitType.blue)
+        if (type == Unit.UnitType.Blue)
             requiredOwner = ConquestFlag.Owner.Blue;
 
         //find nearest flag to current unit, not belonging to its own team

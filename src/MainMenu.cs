@@ -148,7 +148,7 @@ public class MainMenu : MonoBehaviour
                 mon = "September";
                 break;
             case 10:
-                mon = "Oktober";
+                mon = "October";
                 break;
             case 11:
                 mon = "November";
@@ -174,11 +174,12 @@ public class MainMenu : MonoBehaviour
         {
             string infoStart = "%%%";
 
-            // IndexOf returns -1 when nothing is found, and -1 plus the length gives 2, so the -1
-            // check below never fires. The loop ends through the later checks instead.
-            int currentPos = s.IndexOf(infoStart) + infoStart.Length;
+            // The -1 check comes before the marker's length is added, so a text that ends right
+            // after a block stops here.
+            int currentPos = s.IndexOf(infoStart);
             if (currentPos == -1)
                 break;
+            currentPos += infoStart.Length;
 
             int nextPos = s.IndexOf(infoStart, currentPos);
             if (nextPos == -1)

@@ -39,8 +39,7 @@ public class ScreenshotController : MonoBehaviour
 
         string finalPath = "Screenshot_" + fileName;
 
-        // This saves under fileName, not finalPath.
-        Application.CaptureScreenshot(fileName);
+        Application.CaptureScreenshot(finalPath);
 
         if (cursorWasVisible == true)
         {

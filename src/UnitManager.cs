@@ -49,7 +49,7 @@ public class UnitManager : MonoBehaviour {
 					// Units with an Empty_AI are left out of the blue and red counts but can still
 					// be picked as targets.
 					if (units[i].GetComponent<Empty_AI>() == null) {
-						if (units[i].unitType == Unit.UnitType.Player) {
+						if (units[i].unitType == Unit.UnitType.Blue) {
 							blue++;
 						}
 						else {

@@ -1,0 +1,47 @@
+// The start: does the engine player's part (resources, scenes, frames, a click) and prints what the
+// menu and a King of the Hill match show.
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+public static class Program
+{
+    public static void Main()
+    {
+        EngineHost.AddResources(GameResources.Build);
+        Scenes.Register();
+        SceneManager.LoadScene("LoadingScene");
+        EngineHost.Run(3f);
+
+        MainMenu menu = Object.FindObjectOfType<MainMenu>();
+        Console.WriteLine("Scene: " + SceneManager.GetActiveScene().name);
+        Console.WriteLine("Version: " + menu.versionText.text);
+        Console.WriteLine("Release: " + menu.releaseText.text);
+        EngineHost.Run(8f);
+        foreach (Unit unit in Object.FindObjectsOfType<Unit>())
+        {
+            AI ai = unit.GetComponent<AI>();
+            Console.WriteLine("Unit " + unit.name + " (" + unit.unitType + ") at " + unit.transform.position + " -> " + (ai != null && ai.target != null ? ai.target.name : "no target"));
+        }
+        Console.WriteLine("Counts: blue " + GameObject.Find("BlueAmount").GetComponent<UnityEngine.UI.Text>().text + ", red " + GameObject.Find("RedAmount").GetComponent<UnityEngine.UI.Text>().text);
+
+        EngineHost.Click(GameObject.Find("PlayButton"));
+        EngineHost.Step();
+        EngineHost.Click(GameObject.Find("KingOfTheHillPlayButton"));
+        EngineHost.Run(1f);
+        Console.WriteLine("Scene: " + SceneManager.GetActiveScene().name + ", " + KingOfTheHillData.playerPerTeam + " per team, capture time " + KingOfTheHillData.captureTime + " min");
+
+        KingOfTheHillGamePanel game = Object.FindObjectOfType<KingOfTheHillGamePanel>();
+        EndGamePanel end = Object.FindObjectOfType<EndGamePanel>();
+        for (int second = 0; !end.isGameFinished && second < 1200; second += 10)
+        {
+            EngineHost.Run(10f, 0.05f);
+            Console.WriteLine("Time left: blue " + Mathf.Round(game.blueTime) + "s, red " + Mathf.Round(game.redTime) + "s"
+                + ", hill " + game.OwnerFlag.GetComponent<SkinnedMeshRenderer>().sharedMaterial.name
+                + ", units blue " + GameObject.Find("BlueAmount").GetComponent<UnityEngine.UI.Text>().text
+                + " red " + GameObject.Find("RedAmount").GetComponent<UnityEngine.UI.Text>().text);
+        }
+        Console.WriteLine("Winner: " + (end.isGameFinished ? end.resultText.text : "none"));
+    }
+}

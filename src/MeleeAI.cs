@@ -1,0 +1,2 @@
+// A foot soldier that fights with its held weapon.
+public class MeleeAI : AI {}

@@ -1,0 +1,31 @@
+using UnityEngine;
+
+/// <summary>
+/// Plays one-shot effects: a short-lived object named after the effect, at the point, with an
+/// AudioSource playing the clip "Sounds/" + type.
+/// </summary>
+public static class SoundEffectController {
+
+	public enum EffectType {
+		Crossbow,
+		HandCannon_Shot,
+		Bow,
+		Sword_Wood,
+		Sword_Sword,
+		Stab,
+		Shield_Arrow
+	}
+
+	public static void playSoundEffect(EffectType type, Vector3 position, float volume) {
+		if (!Settings.soundEffects) {
+			return;
+		}
+		GameObject sound = new GameObject(type.ToString());
+		sound.transform.position = position;
+		AudioSource source = sound.AddComponent<AudioSource>();
+		source.clip = Resources.Load<AudioClip>("Sounds/" + type);
+		source.volume = volume * Settings.soundEffectVolume;
+		source.Play();
+		Object.Destroy(sound, 1f);
+	}
+}

@@ -1,0 +1,103 @@
+// Stand-in for the Unity engine (nothing is posed): animator parameters, animation clips and their states.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+
+    public sealed class AnimationClip : Object
+    {
+        [SerializeField] float m_Length;
+        [SerializeField] WrapMode m_WrapMode;
+
+        public float length { get => m_Length; set => m_Length = value; }
+        public WrapMode wrapMode { get => m_WrapMode; set => m_WrapMode = value; }
+    }
+
+    public sealed class AnimationState
+    {
+        internal AnimationState(AnimationClip clip, string name) { this.clip = clip; this.name = name; wrapMode = clip.wrapMode; }
+
+        public AnimationClip clip { get; }
+        public string name { get; }
+        public float length => clip.length;
+        public float time { get; set; }
+        public float normalizedTime { get => length > 0f ? time / length : 0f; set => time = value * length; }
+        public float speed { get; set; } = 1f;
+        public WrapMode wrapMode { get; set; }
+    }
+
+    public sealed class Animation : Behaviour
+    {
+        [SerializeField] AnimationClip m_Clip;
+        [SerializeField] List<AnimationClip> m_Clips = new List<AnimationClip>();
+        [SerializeField] List<string> m_Names = new List<string>();
+        [NonSerialized] Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+        [NonSerialized] AnimationState playing;
+
+        public AnimationClip clip { get => m_Clip; set => m_Clip = value; }
+        public bool isPlaying => playing != null;
+
+        // A state for each added clip, and for the default clip under its own name.
+        public AnimationState this[string name]
+        {
+            get
+            {
+                if (states.TryGetValue(name, out AnimationState s)) return s;
+                int i = m_Names.IndexOf(name);
+                AnimationClip c = i >= 0 ? m_Clips[i] : m_Clip != null && m_Clip.name == name ? m_Clip : null;
+                if (c == null) return null;
+                return states[name] = new AnimationState(c, name);
+            }
+        }
+
+        public void AddClip(AnimationClip clip, string newName)
+        {
+            int i = m_Names.IndexOf(newName);
+            if (i >= 0) m_Clips[i] = clip;
+            else { m_Names.Add(newName); m_Clips.Add(clip); }
+            states.Remove(newName);
+        }
+
+        public bool Play() => m_Clip != null && Play(m_Clip.name);
+
+        // Plays from the start unless that state is already playing.
+        public bool Play(string animation)
+        {
+            AnimationState s = this[animation];
+            if (s == null) return false;
+            if (playing != s) s.time = 0f;
+            playing = s;
+            return true;
+        }
+
+        void Update()
+        {
+            if (playing == null) return;
+            playing.time += Time.deltaTime * playing.speed;
+            Sample();
+        }
+
+        // Applies the playing state at its time: a clip that does not loop or clamp ends past its length.
+        public void Sample()
+        {
+            if (playing != null && playing.time >= playing.length && (playing.wrapMode == WrapMode.Once || playing.wrapMode == WrapMode.Default))
+                playing = null;
+        }
+    }
+
+    public class Animator : Behaviour
+    {
+        [NonSerialized] Dictionary<string, object> values = new Dictionary<string, object>();
+
+        T Get<T>(string name) => values.TryGetValue(name, out object v) && v is T t ? t : default;
+        public void SetBool(string name, bool value) => values[name] = value;
+        public bool GetBool(string name) => Get<bool>(name);
+        public void SetInteger(string name, int value) => values[name] = value;
+        public int GetInteger(string name) => Get<int>(name);
+        public void SetFloat(string name, float value) => values[name] = value;
+        public float GetFloat(string name) => Get<float>(name);
+        public void SetTrigger(string name) => values[name] = true;
+    }
+}
