@@ -15,10 +15,10 @@ public class MultiplayerPanelButton : MonoBehaviour
     {
         gameObject.GetComponent<Button>().onClick.AddListener(delegate {
             foreach (MultiplayerPanelButton b in FindObjectsOfType<MultiplayerPanelButton>())
-                b.panel.SetActive(false);
+                if (b != this)
+                    b.panel.SetActive(false);
 
-            // Toggling after closing every panel means that clicking the open panel's own button
-            // closes it.
+            // Its own panel is toggled, so clicking the open panel's own button closes it.
             panel.SetActive(!panel.activeInHierarchy);
         });
     }
