@@ -117,7 +117,9 @@ public static class Scenes
     public static GameObject MapPrefab(string name)
     {
         GameObject map = Prefab(name);
-        map.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
+        BoxCollider ground = map.AddComponent<BoxCollider>();
+        ground.size = new Vector3(100, 1, 100);
+        ground.center = new Vector3(0, -0.5f, 0);
         KingOfTheHillMap m = map.AddComponent<KingOfTheHillMap>();
         m.terrainType = CustomBattleData.CustomTerrainData.TerrainType.Grassland;
         m.hillPoint = Obj("HillPoint", map);

@@ -78,7 +78,8 @@ public static class GameResources {
     static GameObject player(GameObject blood) {
         CharacterBodyParts parts = character("Character", Unit.UnitType.Blue, blood);
         GameObject root = parts.gameObject;
-        root.AddComponent<CharacterController>();
+        // The pivot is at the feet, so the controller stands on the ground there.
+        root.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
 
         GameObject camera = child("Main Camera", root, new Vector3(3f, 2f, 0f));
         camera.AddComponent<Camera>();

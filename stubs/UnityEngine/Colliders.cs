@@ -69,30 +69,29 @@ namespace UnityEngine
         [SerializeField] Vector3 m_Center;
         [SerializeField] float m_Radius = 0.5f;
         [SerializeField] float m_Height = 2f;
-        [NonSerialized] bool grounded;
 
         public Vector3 center { get => m_Center; set => m_Center = value; }
         public float radius { get => m_Radius; set => m_Radius = value; }
         public float height { get => m_Height; set => m_Height = value; }
-        public bool isGrounded => grounded;
         internal override Bounds WorldBounds(Matrix4x4 m) => Capsule(m, m_Center, m_Radius, m_Height);
 
-        // Moves without collision; grounded when the capsule's foot then lies on or in another
-        // object's solid collider (up to 0.08 above its top).
-        public CollisionFlags Move(Vector3 motion)
+        // Moves without collision, but a foot that goes down through the top of another object's
+        // solid collider stands on it: the ground.
+        public void Move(Vector3 motion)
         {
+            float before = bounds.min.y;
             transform.position += motion;
             Bounds b = bounds;
-            Vector3 foot = new Vector3(b.center.x, b.min.y, b.center.z);
-            grounded = false;
             foreach (Collider c in Physics.Colliders(Physics.AllLayers))
             {
-                if (c.isTrigger || c.transform.root == transform.root) continue;
                 Bounds o = c.bounds;
-                o.SetMinMax(o.min, o.max + new Vector3(0f, 0.08f, 0f));
-                if (o.Contains(foot)) { grounded = true; break; }
+                if (!c.isTrigger && c.transform.root != transform.root && before >= o.max.y - 0.01f && b.min.y < o.max.y &&
+                    b.center.x >= o.min.x && b.center.x <= o.max.x && b.center.z >= o.min.z && b.center.z <= o.max.z)
+                {
+                    transform.position += new Vector3(0f, o.max.y - b.min.y, 0f);
+                    b = bounds;
+                }
             }
-            return grounded ? CollisionFlags.Below : CollisionFlags.None;
         }
     }
 

@@ -11,7 +11,6 @@ namespace UnityEngine
     }
 
     public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
-    [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
     public struct RaycastHit
     {
