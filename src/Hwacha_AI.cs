@@ -1,35 +1,5 @@
-using UnityEngine;
-
 /// <summary>
-/// A hwacha: a shot (its rocket prefab) flies at the manning player's TargetPoint marker, then
-/// shootTimer runs down from reloadTime to 0.
+/// A hwacha: a siege engine whose rockets fly at the manning player's wide TargetPoint marker.
 /// </summary>
-public class Hwacha_AI : AI {
-
-	public Unit controlUnit;
-	public bool deactivated;
-	public GameObject projectilePrefab;
-	public float projectileSpeed = 50f;
-	public float reloadTime = 12f;
-	public float shootTimer;
-	public float lastShootTimer;
-
-	protected override void Update() {
-		// A manned (deactivated) engine takes no orders.
-		if (!deactivated) {
-			base.Update();
-		}
-		if (shootTimer > 0f) {
-			shootTimer = shootTimer > Time.deltaTime ? shootTimer - Time.deltaTime : 0f;
-		}
-	}
-
-	public void shootFromPlayer() {
-		if (shootTimer > 0f) {
-			return;
-		}
-		GameObject marker = controlUnit.GetComponent<CharacterMovementController>().targetPoint;
-		launch(projectilePrefab, transform.position, marker.transform.position, projectileSpeed);
-		shootTimer = lastShootTimer = reloadTime;
-	}
+public class Hwacha_AI : Siege_AI {
 }

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Plays one-shot effects: a short-lived object named after the effect, at the point, with an
-/// AudioSource playing the clip "Sounds/" + type.
+/// Plays one-shot effects: a short-lived object named after the effect, at the point, with a
+/// playing AudioSource (there are no sound clips here).
 /// </summary>
 public static class SoundEffectController {
 
@@ -23,7 +23,6 @@ public static class SoundEffectController {
 		GameObject sound = new GameObject(type.ToString());
 		sound.transform.position = position;
 		AudioSource source = sound.AddComponent<AudioSource>();
-		source.clip = Resources.Load<AudioClip>("Sounds/" + type);
 		source.volume = volume * Settings.soundEffectVolume;
 		source.Play();
 		Object.Destroy(sound, 1f);

@@ -121,17 +121,23 @@ public class CombatTests
         castle.partHealth = 20f;
         GameObject wall = Scenes.Obj("Wall", castle.gameObject);
         EngineHost.Step();
+        Settings.soundEffectVolume = 0.5f;
 
         Hit(blade, helmet);
         Assert.Equal(88f, Hp(a), 3);
+        Assert.Equal(0.5f, GameObject.Find("Shield_Arrow").GetComponent<AudioSource>().volume);
         blade.cutEnemy = false;
         Hit(blade, helmet);
         Assert.Equal(58f, Hp(a), 3);
         Hit(blade, Scenes.Add<Shield>("Shield", a).gameObject);
         Hit(blade, a.GetComponentInChildren<Weapon>().gameObject);
         Assert.Equal(58f, Hp(a), 3);
+        Settings.soundEffects = false;
         Hit(blade, help);
         Assert.Equal(480f, tower.health);
+        Assert.Null(GameObject.Find("Sword_Wood"));
+        Settings.soundEffects = true;
+        Settings.soundEffectVolume = 1f;
         Hit(blade, tower.gameObject);
         Assert.Equal(440f, tower.health);
         Hit(blade, wall);

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
 
     public sealed class AnimationClip : Object
     {
@@ -17,50 +17,36 @@ namespace UnityEngine
 
     public sealed class AnimationState
     {
-        internal AnimationState(AnimationClip clip, string name) { this.clip = clip; this.name = name; wrapMode = clip.wrapMode; }
+        internal AnimationState(AnimationClip clip) { this.clip = clip; wrapMode = clip.wrapMode; }
 
         public AnimationClip clip { get; }
-        public string name { get; }
         public float length => clip.length;
         public float time { get; set; }
         public float normalizedTime { get => length > 0f ? time / length : 0f; set => time = value * length; }
-        public float speed { get; set; } = 1f;
+        public float speed { get; } = 1f;
         public WrapMode wrapMode { get; set; }
     }
 
     public sealed class Animation : Behaviour
     {
         [SerializeField] AnimationClip m_Clip;
-        [SerializeField] List<AnimationClip> m_Clips = new List<AnimationClip>();
-        [SerializeField] List<string> m_Names = new List<string>();
         [NonSerialized] Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
         [NonSerialized] AnimationState playing;
 
         public AnimationClip clip { get => m_Clip; set => m_Clip = value; }
         public bool isPlaying => playing != null;
 
-        // A state for each added clip, and for the default clip under its own name.
+        // A state for the default clip under its own name.
         public AnimationState this[string name]
         {
             get
             {
                 if (states.TryGetValue(name, out AnimationState s)) return s;
-                int i = m_Names.IndexOf(name);
-                AnimationClip c = i >= 0 ? m_Clips[i] : m_Clip != null && m_Clip.name == name ? m_Clip : null;
+                AnimationClip c = m_Clip != null && m_Clip.name == name ? m_Clip : null;
                 if (c == null) return null;
-                return states[name] = new AnimationState(c, name);
+                return states[name] = new AnimationState(c);
             }
         }
-
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            int i = m_Names.IndexOf(newName);
-            if (i >= 0) m_Clips[i] = clip;
-            else { m_Names.Add(newName); m_Clips.Add(clip); }
-            states.Remove(newName);
-        }
-
-        public bool Play() => m_Clip != null && Play(m_Clip.name);
 
         // Plays from the start unless that state is already playing.
         public bool Play(string animation)
@@ -96,8 +82,5 @@ namespace UnityEngine
         public bool GetBool(string name) => Get<bool>(name);
         public void SetInteger(string name, int value) => values[name] = value;
         public int GetInteger(string name) => Get<int>(name);
-        public void SetFloat(string name, float value) => values[name] = value;
-        public float GetFloat(string name) => Get<float>(name);
-        public void SetTrigger(string name) => values[name] = true;
     }
 }

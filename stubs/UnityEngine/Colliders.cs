@@ -9,7 +9,7 @@ namespace UnityEngine
         [SerializeField] bool m_IsTrigger;
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
+        public bool isTrigger => m_IsTrigger;
         public Bounds bounds => WorldBounds(transform.localToWorldMatrix);
 
         internal abstract Bounds WorldBounds(Matrix4x4 m);
@@ -33,9 +33,6 @@ namespace UnityEngine
         [SerializeField] Vector3 m_Center;
         [SerializeField] float m_Radius = 0.5f;
 
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public float radius { get => m_Radius; set => m_Radius = value; }
-
         internal override Bounds WorldBounds(Matrix4x4 m)
         {
             float s = Math.Max(m.MultiplyVector(Vector3.right).magnitude, Math.Max(m.MultiplyVector(Vector3.up).magnitude, m.MultiplyVector(Vector3.forward).magnitude));
@@ -49,9 +46,6 @@ namespace UnityEngine
         [SerializeField] float m_Radius = 0.5f;
         [SerializeField] float m_Height = 2f;
 
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public float radius { get => m_Radius; set => m_Radius = value; }
-        public float height { get => m_Height; set => m_Height = value; }
         internal override Bounds WorldBounds(Matrix4x4 m) => Capsule(m, m_Center, m_Radius, m_Height);
     }
 
@@ -71,8 +65,6 @@ namespace UnityEngine
         [SerializeField] float m_Height = 2f;
 
         public Vector3 center { get => m_Center; set => m_Center = value; }
-        public float radius { get => m_Radius; set => m_Radius = value; }
-        public float height { get => m_Height; set => m_Height = value; }
         internal override Bounds WorldBounds(Matrix4x4 m) => Capsule(m, m_Center, m_Radius, m_Height);
 
         // Moves without collision, but a foot that goes down through the top of another object's
@@ -108,7 +100,6 @@ namespace UnityEngine
         public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
         public RigidbodyConstraints constraints { get => m_Constraints; set => m_Constraints = value; }
         public CollisionDetectionMode collisionDetectionMode { get => m_CollisionDetection; set => m_CollisionDetection = value; }
-        public float mass { get => m_Mass; set => m_Mass = value; }
         public Vector3 velocity { get => m_Velocity; set => m_Velocity = value; }
 
         // No simulation: the force only changes the held velocity (over one 0.02 s physics step).

@@ -45,7 +45,6 @@ namespace UnityEngine
         }
 
         public T AddComponent<T>() where T : Component => (T)Add(typeof(T), true);
-        public Component AddComponent(Type componentType) => Add(componentType, true);
 
         internal Component Add(Type t, bool require)
         {
@@ -65,19 +64,19 @@ namespace UnityEngine
         public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
+        public T[] GetComponentsInChildren<T>()
         {
             var found = new List<T>();
-            Collect(found, includeInactive);
+            Collect(found);
             return found.ToArray();
         }
 
-        void Collect<T>(List<T> found, bool includeInactive)
+        void Collect<T>(List<T> found)
         {
-            if (!includeInactive && !activeInHierarchy) return;
+            if (!activeInHierarchy) return;
             found.AddRange(components.OfType<T>());
-            foreach (Transform child in transform) child.gameObject.Collect(found, includeInactive);
+            foreach (Transform child in transform) child.gameObject.Collect(found);
         }
 
         public T GetComponentInParent<T>()

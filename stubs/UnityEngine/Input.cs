@@ -5,33 +5,32 @@ namespace UnityEngine
 {
     public static class Input
     {
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> taps = new HashSet<KeyCode>();
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
         public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 
         internal static void Set(KeyCode key, bool isHeld)
         {
-            if (isHeld ? held.Add(key) : held.Remove(key)) (isHeld ? down : up).Add(key);
+            if (!isHeld) held.Remove(key);
+            else if (held.Add(key)) down.Add(key);
         }
 
-        // After a frame: the down/up flags end, and tapped keys go up (GetKeyUp in the next frame).
+        // After a frame: the down flags end, and tapped keys go up.
         internal static void EndFrame()
         {
             down.Clear();
-            up.Clear();
             foreach (KeyCode key in taps) Set(key, false);
             taps.Clear();
         }
 
         internal static void Clear()
         {
-            held.Clear(); down.Clear(); up.Clear(); taps.Clear(); axes.Clear();
+            held.Clear(); down.Clear(); taps.Clear(); axes.Clear();
         }
     }
 

@@ -20,16 +20,11 @@ namespace UnityEngine
         public override bool Equals(object other) => ReferenceEquals(this, other) || other == null && destroyed;
         public override int GetHashCode() => base.GetHashCode();
 
-        public static Object Instantiate(Object original) => Instantiate<Object>(original);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Instantiate<Object>(original, position, rotation);
-        public static Object Instantiate(Object original, Transform parent) => Instantiate<Object>(original, parent);
-        public static T Instantiate<T>(T original) where T : Object => (T)Runtime.Clone(original, null, false, default, default);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Runtime.Clone(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Runtime.Clone(original, parent, false, default, default);
+        public static T Instantiate<T>(T original) where T : Object => (T)Runtime.Clone(original, false, default, default);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Runtime.Clone(original, true, position, rotation);
 
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t) { if (obj) Runtime.doomed.Add((obj, Time.time + t)); }
-        public static void DestroyImmediate(Object obj) => Runtime.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -40,7 +35,6 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static T[] FindObjectsOfType<T>() where T : Object => Runtime.Find(typeof(T)).Cast<T>().ToArray();
         public static Object FindObjectOfType(Type type) => Runtime.Find(type).FirstOrDefault();
-        public static Object[] FindObjectsOfType(Type type) => Runtime.Find(type).ToArray();
     }
 
     public class ScriptableObject : Object

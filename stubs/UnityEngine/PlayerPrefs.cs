@@ -45,11 +45,8 @@ namespace UnityEngine
         public static bool HasKey(string key) => Data.ContainsKey(key);
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);
-        public static void SetString(string key, string value) => Set(key, value);
-        public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-        public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue);
-        public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
+        public static int GetInt(string key) => Get(key, 0);
+        public static float GetFloat(string key) => Get(key, 0f);
         public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
-        public static void DeleteAll() { Data.Clear(); Save(); }
     }
 }

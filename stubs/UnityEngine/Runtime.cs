@@ -95,11 +95,10 @@ namespace UnityEngine
                 if (pending != null) Load(pending);
                 foreach (AsyncOperation op in loads.ToArray())
                 {
-                    if (!op.allowSceneActivation) { op.progress = 0.9f; continue; }
+                    if (!op.allowSceneActivation) continue;
                     loads.Remove(op);
                     Load(op.scene);
                     op.isDone = true;
-                    op.progress = 1f;
                 }
                 Component[] all = comps.ToArray();
                 foreach (Component c in all)
@@ -296,7 +295,7 @@ namespace UnityEngine
         }
 
         // Instantiate: copies the hierarchy, then the serialized fields with references into it remapped.
-        internal static Object Clone(Object original, Transform parent, bool posed, Vector3 position, Quaternion rotation)
+        internal static Object Clone(Object original, bool posed, Vector3 position, Quaternion rotation)
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<Object, Object>();
@@ -309,7 +308,7 @@ namespace UnityEngine
                 return so;
             }
             GameObject src = original as GameObject ?? ((Component)original).go, g;
-            if (!posed && parent == null) { posed = true; position = src.transform.position; rotation = src.transform.rotation; }
+            if (!posed) { position = src.transform.position; rotation = src.transform.rotation; }
             defer++;
             try
             {
@@ -317,8 +316,8 @@ namespace UnityEngine
                 g.name = src.name + "(Clone)";
                 foreach (KeyValuePair<Object, Object> kv in map)
                     if (kv.Key is Component) CopyFields(kv.Key, kv.Value, map, 0);
-                if (parent != null) g.transform.SetParent(parent, false);
-                if (posed) { g.transform.position = position; g.transform.rotation = rotation; }
+                g.transform.position = position;
+                g.transform.rotation = rotation;
             }
             finally { defer--; }
             g.RefreshTree();

@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         internal string scene;
         public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
     }
 }

@@ -35,10 +35,8 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         [SerializeField] string m_Text = "";
-        [SerializeField] int m_FontSize = 14;
 
         public string text { get => m_Text; set => m_Text = value ?? ""; }
-        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
     }
 
     public class Image : Graphic
@@ -55,7 +53,6 @@ namespace UnityEngine.UI
         [SerializeField] bool m_Interactable = true;
         [SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
 
-        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public ColorBlock colors { get => m_Colors; set => m_Colors = value; }
         internal bool Clickable => m_Interactable && isActiveAndEnabled;
     }
@@ -66,7 +63,7 @@ namespace UnityEngine.UI
 
         [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+        public ButtonClickedEvent onClick => m_OnClick;
 
         public void OnPointerClick(PointerEventData eventData)
         {
@@ -81,7 +78,7 @@ namespace UnityEngine.UI
         [SerializeField] bool m_IsOn;
         [SerializeField] ToggleEvent m_OnValueChanged = new ToggleEvent();
 
-        public ToggleEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+        public ToggleEvent onValueChanged => m_OnValueChanged;
 
         public bool isOn
         {
@@ -108,7 +105,7 @@ namespace UnityEngine.UI
         [SerializeField] bool m_WholeNumbers;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+        public SliderEvent onValueChanged => m_OnValueChanged;
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value); } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value); } }
         public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value); } }
@@ -127,24 +124,9 @@ namespace UnityEngine.UI
 
     public class Dropdown : Selectable
     {
-        [Serializable] public class DropdownEvent : UnityEvent<int> { }
-
         [SerializeField] int m_Value;
-        [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-        public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-
-        // The event is raised only on a change.
-        public int value
-        {
-            get => m_Value;
-            set
-            {
-                if (value == m_Value) return;
-                m_Value = value;
-                m_OnValueChanged.Invoke(value);
-            }
-        }
+        public int value { get => m_Value; set => m_Value = value; }
     }
 
     public class ScrollRect : MonoBehaviour

@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             Task.Run(async () =>
             {
                 try
@@ -40,8 +39,6 @@ namespace UnityEngine
             return new UriBuilder(url) { Scheme = h.Scheme, Host = h.Host, Port = h.Port }.Uri;
         }
 
-        public string url { get; }
-        public bool isDone => done;
         public override bool keepWaiting => !done;
         public string error => done ? failure : null;
         public byte[] bytes => done && data != null ? data : new byte[0];
