@@ -23,7 +23,6 @@ namespace UnityEngine
         public float length => clip.length;
         public float time { get; set; }
         public float normalizedTime { get => length > 0f ? time / length : 0f; set => time = value * length; }
-        public float speed { get; } = 1f;
         public WrapMode wrapMode { get; set; }
     }
 
@@ -61,7 +60,7 @@ namespace UnityEngine
         void Update()
         {
             if (playing == null) return;
-            playing.time += Time.deltaTime * playing.speed;
+            playing.time += Time.deltaTime;
             Sample();
         }
 

@@ -17,16 +17,12 @@ namespace UnityEngine
 
         public Material sharedMaterial { get => m_Material; set => m_Material = value; }
 
-        internal virtual Mesh BoundsMesh
-        {
-            get { MeshFilter f = GetComponent<MeshFilter>(); return f != null ? f.sharedMesh : null; }
-        }
-
         public Bounds bounds
         {
             get
             {
-                Mesh m = BoundsMesh;
+                MeshFilter f = GetComponent<MeshFilter>();
+                Mesh m = f != null ? f.sharedMesh : null;
                 return m != null ? Physics.ToWorld(transform.localToWorldMatrix, m.bounds) : new Bounds(transform.position, Vector3.zero);
             }
         }
@@ -38,9 +34,6 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        [SerializeField] Mesh m_Mesh;
-
-        internal override Mesh BoundsMesh => m_Mesh;
     }
 
     public class LineRenderer : Renderer

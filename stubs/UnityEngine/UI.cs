@@ -50,11 +50,9 @@ namespace UnityEngine.UI
 
     public class Selectable : MonoBehaviour
     {
-        [SerializeField] bool m_Interactable = true;
         [SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
 
         public ColorBlock colors { get => m_Colors; set => m_Colors = value; }
-        internal bool Clickable => m_Interactable && isActiveAndEnabled;
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -67,7 +65,7 @@ namespace UnityEngine.UI
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (Clickable) m_OnClick.Invoke();
+            if (isActiveAndEnabled) m_OnClick.Invoke();
         }
     }
 
@@ -93,7 +91,7 @@ namespace UnityEngine.UI
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (Clickable) isOn = !isOn;
+            if (isActiveAndEnabled) isOn = !isOn;
         }
     }
 
