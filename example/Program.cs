@@ -9,6 +9,9 @@ public static class Program
 {
     public static void Main()
     {
+        // The menu's release info comes from the release-info stand-in on this machine.
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_WWW_HOST")))
+            Environment.SetEnvironmentVariable("UNITY_WWW_HOST", "http://127.0.0.1:8765");
         EngineHost.AddResources(GameResources.Build);
         Scenes.Register();
         SceneManager.LoadScene("LoadingScene");

@@ -45,7 +45,7 @@ public class MainMenuTests
             finally
             {
                 Console.SetError(err);
-                Environment.SetEnvironmentVariable("UNITY_WWW_HOST", null);
+                Environment.SetEnvironmentVariable("UNITY_WWW_HOST", "http://127.0.0.1:9");
             }
     }
 
