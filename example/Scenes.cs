@@ -36,11 +36,9 @@ public static class Scenes
         return g;
     }
 
-    public static Text Label(string name, GameObject parent, string text = "")
+    public static Text Label(string name, GameObject parent)
     {
-        Text t = Add<Text>(name, parent);
-        t.text = text;
-        return t;
+        return Add<Text>(name, parent);
     }
 
     public static Button NewButton(string name, GameObject parent)
@@ -88,20 +86,15 @@ public static class Scenes
     }
 
     /// <summary>The generator with blank grass, stones and trees, and a Christmasland set with rain.</summary>
-    public static RandomEnvironmentGenerator Generator(GameObject parent = null)
+    public static RandomEnvironmentGenerator Generator()
     {
-        RandomEnvironmentGenerator generator = Add<RandomEnvironmentGenerator>("EnvironmentGenerator", parent);
+        RandomEnvironmentGenerator generator = Add<RandomEnvironmentGenerator>("EnvironmentGenerator");
         EnvironmentObject grass = EnvObject(MeshPrefab("Grass", new Vector3(0.2f, 0.5f, 0.2f)), EnvironmentObject.EnvironmentObjectType.Grass);
         EnvironmentObject stone = EnvObject(MeshPrefab("Stone", new Vector3(0.5f, 0.4f, 0.5f)), EnvironmentObject.EnvironmentObjectType.SmallStone);
         EnvironmentObject tree = EnvObject(MeshPrefab("Tree", new Vector3(1f, 6f, 1f)), EnvironmentObject.EnvironmentObjectType.Tree);
         generator.environmentObjects = new[] { grass, stone, tree };
-        generator.desertObjectReplacement = new[] { stone, tree };
-        generator.redKingdomObjectReplacement = new[] { stone, tree };
         generator.rainPrefab = Prefab("Rain");
         generator.rainPrefab.AddComponent<ParticleSystem>();
-        generator.snowPrefab = Prefab("Snow");
-        generator.snowPrefab.AddComponent<ParticleSystem>();
-        generator.grasslandTerrainMaterial = new Material { name = "Grassland" };
         generator.grasslandGrassMaterial = new Material { name = "GrasslandGrass" };
         EnvironmentSet christmas = new EnvironmentSet();
         christmas.type = CustomBattleData.CustomTerrainData.TerrainType.Christmasland;
