@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A ballista: shoot() fires a bolt along the mechanics' aim and sets shootTimer to reloadSpeed;
+/// A ballista: shoot() fires a bolt along the mechanics' barrel and sets shootTimer to reloadSpeed;
 /// reload() then starts the reload, shootTimer running down to 0 (ready) in Update.
 /// </summary>
 public class Ballista_AI : AI {
@@ -32,8 +32,10 @@ public class Ballista_AI : AI {
 
 	// fromPlayer[0]: the player's controller invokes reload itself; other shots schedule it here.
 	public void shoot(bool[] fromPlayer) {
+		// The mechanics are a z-up model: their z turn (the manning player's A and D) swings the
+		// barrel, which lies along their -y.
 		Transform aim = ballistaMechanics.transform;
-		launch(projectilePrefab, aim.position, aim.position + aim.forward, projectileSpeed);
+		launch(projectilePrefab, aim.position, aim.position - aim.up, projectileSpeed);
 		shootTimer = reloadSpeed;
 		if (!fromPlayer[0]) {
 			Invoke("reload", shootTimer * 0.5f);

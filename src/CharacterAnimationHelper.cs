@@ -11,8 +11,8 @@ public class CharacterAnimationHelper : MonoBehaviour {
     public Transform leftHandBone;
 
     /// <summary>
-    /// True from attack() until CharacterMovementController.AttackFinished sets "IsAttacking" back
-    /// to 0. A dead character (its Animator removed) never attacks.
+    /// True from a melee attack() until CharacterMovementController.AttackFinished sets
+    /// "IsAttacking" back to 0. A dead character (its Animator removed) never attacks.
     /// </summary>
     public bool AttackAllowed {
         get {
@@ -21,8 +21,17 @@ public class CharacterAnimationHelper : MonoBehaviour {
         }
     }
 
+    /// <summary>
+    /// A ranged weapon held (bow, sling, crossbow, hand cannon) shoots; anything else swings.
+    /// </summary>
     public void attack() {
-        GetComponent<Animator>().SetInteger("IsAttacking", 1);
+        Animator an = GetComponent<Animator>();
+        WeaponType held = (WeaponType) an.GetInteger("WeaponType");
+        if (held == WeaponType.Bow || held == WeaponType.Crossbow || held == WeaponType.HandCannon) {
+            an.SetBool("IsShooting", true);
+        } else {
+            an.SetInteger("IsAttacking", 1);
+        }
     }
 
     /// <summary>

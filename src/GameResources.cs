@@ -104,7 +104,33 @@ public static class GameResources {
         Weapon fist = holdWeapon("Fist", parts.rightHand, 10f, WeaponType.None);
         fist.cutEnemy = false;
         root.AddComponent<CharacterMovementController>().fistWeapon = fist.gameObject;
+
+        // The clips whose events the controller handles; their lengths are the HUD's reload times.
+        root.GetComponent<Animator>().clips = new[] {
+            clip("IsAttacking", 0.6f, "AttackFinished"),
+            clip("IsThrowingWeapon", 0.5f, "ThrowCurrentWeapon"),
+            clip("IsShooting", 0.3f, "OnShoot", WeaponType.Bow),
+            clip("IsShooting", 0.3f, "CrossbowShoot", WeaponType.Crossbow),
+            clip("IsShooting", 0.3f, "OnShoot", WeaponType.HandCannon),
+            clip("IsReloading", 2.08f, "OnReloadingFinished", WeaponType.Bow),
+            clip("IsReloading", 2.08f, "OnReloadingFinished", WeaponType.Crossbow),
+            clip("IsReloading", 6.9264f, "OnReloadingFinished", WeaponType.HandCannon)
+        };
         return root;
+    }
+
+    /// <summary>
+    /// A placeholder clip (no pose) that sends eventName at its end; with a weapon kind, only while
+    /// that kind is held.
+    /// </summary>
+    static AnimatorClip clip(string parameter, float length, string eventName, WeaponType? weapon = null) {
+        AnimatorClip clip = new AnimatorClip();
+        clip.parameter = parameter;
+        clip.length = length;
+        clip.eventName = eventName;
+        clip.condition = weapon == null ? null : "WeaponType";
+        clip.conditionValue = (int) weapon.GetValueOrDefault();
+        return clip;
     }
 
     static GameObject targetPoint() {

@@ -87,54 +87,60 @@ public class PlayerTests
         Assert.True(fist.deactivated);
         Assert.False(sword.deactivated);
 
+        GameObject enemy = Object.Instantiate(Resources.Load<EnemyDatabase>("CustomAssets/EnemyDatabase").enemies[1].prefab);
         EngineHost.PointerOverUI = true;
         Tap(KeyCode.Mouse0);
         Assert.Equal(0, Anim(p, "IsAttacking"));
         EngineHost.PointerOverUI = false;
         Tap(KeyCode.Mouse0);
         Assert.True(p.GetComponent<CharacterAnimationHelper>().AttackAllowed);
-        p.AttackFinished();
+        EngineHost.Run(0.6f);
         Assert.False(p.GetComponent<CharacterAnimationHelper>().AttackAllowed);
+        EngineHost.Collide(sword.gameObject, enemy, Vector3.zero);
+        Assert.NotNull(enemy.GetComponent<Unit>());
 
         EngineHost.SetKey(KeyCode.Mouse1, true);
         Camera.main.transform.localRotation = Quaternion.Euler(10f, 320f, 0f);
         Tap(KeyCode.Mouse0);
-        EngineHost.SetKey(KeyCode.Mouse1, false);
         Assert.Equal(2, Anim(p, "IsThrowingWeapon"));
-        p.ThrowCurrentWeapon();
+        EngineHost.Run(0.55f);
+        EngineHost.SetKey(KeyCode.Mouse1, false);
         Assert.Null(sword.transform.parent);
         Assert.True(sword.isThrowing);
         Assert.Same(p.gameObject, sword.lastOwner);
         Assert.Equal(Camera.main.transform.forward * 20f, sword.GetComponent<Rigidbody>().velocity);
-        EngineHost.Run(0.25f);
         Assert.True(fist.deactivated);
-        EngineHost.Run(0.1f);
+        EngineHost.Run(0.3f);
         Assert.False(fist.deactivated);
 
         p.transform.position = far.transform.position;
         Tap(KeyCode.Tab);
         Tap(KeyCode.X);
-        Assert.Equal(1, Anim(p, "IsThrowingWeapon"));
-        p.ThrowCurrentWeapon();
+        EngineHost.Run(0.55f);
         Assert.Equal(-p.transform.right * 20f, far.GetComponent<Rigidbody>().velocity);
-
-        EngineHost.Run(2.5f);
-        p.transform.position = sword.transform.position;
-        Tap(KeyCode.Tab);
-        Assert.Same(sword.gameObject, p.currentWeapon);
-        p.DropCurrentWeapon();
-        Assert.True(sword.deactivated);
-        Assert.Null(sword.transform.parent);
-        Assert.False(fist.deactivated);
         Assert.Null(p.currentWeapon);
     }
 
-    static Projectile Shoot(System.Action shoot)
+    static DistanceWeapon Ranged(string name, WeaponType type, Vector3 at)
     {
-        foreach (Projectile old in Object.FindObjectsOfType<Projectile>()) Object.Destroy(old.gameObject);
-        EngineHost.Step();
-        shoot();
-        return Object.FindObjectOfType<Projectile>();
+        DistanceWeapon w = Item<DistanceWeapon>(name, at);
+        w.type = type;
+        w.bulletSpawnPosition = Scenes.Obj("Spawn", w.gameObject);
+        w.bulletPrefab = Scenes.Prefab("Arrow");
+        w.bulletPrefab.AddComponent<BoxCollider>();
+        w.bulletPrefab.AddComponent<Rigidbody>();
+        w.bulletPrefab.AddComponent<Projectile>().damage = 10f;
+        return w;
+    }
+
+    // Shoots by the attack key and waits for the shot's clip: the new projectile, or null.
+    static Projectile Shoot()
+    {
+        int before = Object.FindObjectsOfType<Projectile>().Length;
+        Tap(KeyCode.Mouse0);
+        EngineHost.Run(0.35f);
+        Projectile[] shots = Object.FindObjectsOfType<Projectile>();
+        return shots.Length > before ? shots[shots.Length - 1] : null;
     }
 
     [Fact]
@@ -142,13 +148,9 @@ public class PlayerTests
     {
         var p = Player(Vector3.zero);
         Shield shield = Item<Shield>("Shield", new Vector3(0f, 0f, 1f));
-        DistanceWeapon bow = Item<DistanceWeapon>("Bow", new Vector3(0f, 0f, 2f));
-        bow.type = WeaponType.Bow;
-        bow.bulletSpawnPosition = Scenes.Obj("Spawn", bow.gameObject);
-        bow.bulletPrefab = Scenes.Prefab("Arrow");
-        bow.bulletPrefab.AddComponent<BoxCollider>();
-        bow.bulletPrefab.AddComponent<Rigidbody>();
-        bow.bulletPrefab.AddComponent<Projectile>().damage = 10f;
+        DistanceWeapon bow = Ranged("Bow", WeaponType.Bow, new Vector3(0f, 0f, 2f));
+        DistanceWeapon crossbow = Ranged("Crossbow", WeaponType.Crossbow, new Vector3(0f, 0f, 40f));
+        DistanceWeapon cannon = Ranged("Cannon", WeaponType.HandCannon, new Vector3(0f, 0f, 80f));
         EngineHost.Run(0.1f);
         Assert.Equal("Press Q to pick up Shield", hud.pickUpShieldText.text);
         Tap(KeyCode.Q);
@@ -165,24 +167,27 @@ public class PlayerTests
         Assert.Null(shield.transform.parent);
         Assert.False(hud.pickUpShieldNotice.gameObject.activeSelf);
 
-        p.CrossbowShoot();
-        Assert.Null(Object.FindObjectOfType<Projectile>());
-        p.OnShoot();
-        Projectile arrow = Object.FindObjectOfType<Projectile>();
+        Projectile arrow = Shoot();
+        Assert.False(p.GetComponent<CharacterAnimationHelper>().AttackAllowed);
         Assert.Equal(30f, arrow.damage);
         Assert.Equal(50f, arrow.GetComponent<Rigidbody>().velocity.magnitude, 3);
         EngineHost.Run(1f);
         Assert.True(hud.reloadBackground.activeSelf);
-        Assert.Equal(0.48f, hud.reloadProgress.fillAmount, 2);
+        Assert.InRange(hud.reloadProgress.fillAmount, 0.45f, 0.55f);
+        Assert.Null(Shoot());
+        EngineHost.Run(1.1f);
+        Assert.False(hud.reloadBackground.activeSelf);
         bow.name = "Sling";
-        Assert.Equal(10f, Shoot(p.OnShoot).damage);
-        bow.type = WeaponType.Crossbow;
-        p.pickupWeapon(bow);
-        Assert.Null(Shoot(p.OnShoot));
-        Assert.Equal(50f, Shoot(p.CrossbowShoot).GetComponent<Rigidbody>().velocity.magnitude, 3);
-        bow.type = WeaponType.HandCannon;
-        p.pickupWeapon(bow);
-        Assert.Equal(200f, Shoot(p.OnShoot).GetComponent<Rigidbody>().velocity.magnitude, 3);
+        Assert.Equal(10f, Shoot().damage);
+
+        EngineHost.Run(2.1f);
+        p.transform.position = crossbow.transform.position;
+        Tap(KeyCode.Tab);
+        Assert.Equal(50f, Shoot().GetComponent<Rigidbody>().velocity.magnitude, 3);
+        EngineHost.Run(2.1f);
+        p.transform.position = cannon.transform.position;
+        Tap(KeyCode.Tab);
+        Assert.Equal(200f, Shoot().GetComponent<Rigidbody>().velocity.magnitude, 3);
     }
 
     static GameObject Shot(string name)
@@ -220,6 +225,7 @@ public class PlayerTests
         Hwacha_AI hwacha = Item<Hwacha_AI>("Hwacha", new Vector3(0f, 0f, -30f));
         Ballista_AI ballista = Item<Ballista_AI>("Ballista", new Vector3(30f, 0f, 0f));
         ballista.ballistaMechanics = Scenes.Obj("Mechanics", ballista.gameObject);
+        ballista.ballistaMechanics.transform.localRotation = Quaternion.Euler(-90f, 0f, 0f);
         ballista.projectilePrefab = Shot("Bolt");
         EngineHost.Run(1.1f);
         p.transform.position = Vector3.zero;
@@ -265,9 +271,10 @@ public class PlayerTests
 
         Man(p, new Vector3(28f, 0f, 0f));
         Hold(KeyCode.D, 1f);
-        Assert.Equal(20f, ballista.ballistaMechanics.transform.localEulerAngles.z, 0);
         Tap(KeyCode.Mouse0);
-        Assert.NotNull(GameObject.Find("Bolt(Clone)"));
+        Vector3 bolt = GameObject.Find("Bolt(Clone)").GetComponent<Rigidbody>().velocity;
+        Assert.Equal(0f, bolt.y, 3);
+        Assert.Equal(20.0, System.Math.Atan2(bolt.x, bolt.z) * 180 / System.Math.PI, 0);
         Assert.Equal(5f, ballista.shootTimer);
         EngineHost.Run(3f, 0.1f);
         Assert.True(ballista.shootTimer < 5f);

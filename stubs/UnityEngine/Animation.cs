@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (nothing is posed): animator parameters, animation clips and their states.
+// Stand-in for the Unity engine (nothing is posed): animator parameters and placeholder clips that send their events, animation clips and their states.
 using System;
 using System.Collections.Generic;
 
@@ -72,14 +72,51 @@ namespace UnityEngine
         }
     }
 
+    // A placeholder clip of an Animator's state (no pose): it plays each time its parameter goes from
+    // unset (false or 0) to set, while the integer parameter that condition names (if any) holds
+    // conditionValue, and at its end sends its event to the GameObject's scripts.
+    [Serializable]
+    public class AnimatorClip
+    {
+        public string parameter, condition, eventName;
+        public int conditionValue;
+        public float length;
+    }
+
     public class Animator : Behaviour
     {
+        public AnimatorClip[] clips;
         [NonSerialized] Dictionary<string, object> values = new Dictionary<string, object>();
+        [NonSerialized] List<(AnimatorClip clip, float end)> playing = new List<(AnimatorClip, float)>();
 
         T Get<T>(string name) => values.TryGetValue(name, out object v) && v is T t ? t : default;
-        public void SetBool(string name, bool value) => values[name] = value;
+        public void SetBool(string name, bool value) => Set(name, value);
         public bool GetBool(string name) => Get<bool>(name);
-        public void SetInteger(string name, int value) => values[name] = value;
+        public void SetInteger(string name, int value) => Set(name, value);
         public int GetInteger(string name) => Get<int>(name);
+
+        bool IsSet(string name) => GetBool(name) || GetInteger(name) != 0;
+
+        // A parameter set starts its states' clips on game time; one set back cancels them.
+        void Set(string name, object value)
+        {
+            bool was = IsSet(name);
+            values[name] = value;
+            if (was == IsSet(name)) return;
+            if (was) playing.RemoveAll(p => p.clip.parameter == name);
+            else
+                foreach (AnimatorClip c in clips)
+                    if (c.parameter == name && (string.IsNullOrEmpty(c.condition) || GetInteger(c.condition) == c.conditionValue))
+                        playing.Add((c, Time.time + c.length));
+        }
+
+        void Update()
+        {
+            foreach ((AnimatorClip clip, float end) p in playing.ToArray())
+            {
+                if (p.end > Time.time || !playing.Remove(p)) continue;
+                foreach (Component c in gameObject.GetComponents<MonoBehaviour>()) Runtime.Send(c, p.clip.eventName);
+            }
+        }
     }
 }
