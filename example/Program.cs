@@ -1,6 +1,7 @@
 // The start: does the engine player's part (resources, scenes, frames, a click) and prints what the
 // menu and a King of the Hill match show.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
@@ -37,13 +38,30 @@ public static class Program
 
         KingOfTheHillGamePanel game = Object.FindObjectOfType<KingOfTheHillGamePanel>();
         EndGamePanel end = Object.FindObjectOfType<EndGamePanel>();
+        int deaths = 0;
+        KillNotifier.onEnemyKilled += (sender, e) => deaths++;
+        // The engine's physics would report a swinging weapon's contact with the unit it reaches; the
+        // stand-in has none, so each swing's held weapon touches its target once.
+        HashSet<AI> swinging = new HashSet<AI>();
         for (int second = 0; !end.isGameFinished && second < 1200; second += 10)
         {
-            EngineHost.Run(10f, 0.05f);
+            for (int frame = 0; frame < 200; frame++)
+            {
+                EngineHost.Step(0.05f);
+                foreach (AI ai in Object.FindObjectsOfType<AI>())
+                {
+                    Weapon weapon = ai.GetComponentInChildren<Weapon>();
+                    if (!ai.AttackAllowed)
+                        swinging.Remove(ai);
+                    else if (swinging.Add(ai) && weapon != null)
+                        EngineHost.Collide(weapon.gameObject, ai.target.gameObject, ai.target.transform.position);
+                }
+            }
             Console.WriteLine("Time left: blue " + Mathf.Round(game.blueTime) + "s, red " + Mathf.Round(game.redTime) + "s"
                 + ", hill " + game.OwnerFlag.GetComponent<SkinnedMeshRenderer>().sharedMaterial.name
                 + ", units blue " + GameObject.Find("BlueAmount").GetComponent<UnityEngine.UI.Text>().text
-                + " red " + GameObject.Find("RedAmount").GetComponent<UnityEngine.UI.Text>().text);
+                + " red " + GameObject.Find("RedAmount").GetComponent<UnityEngine.UI.Text>().text
+                + ", units killed " + deaths + ", player " + (Object.FindObjectOfType<CharacterMovementController>() != null ? "alive" : "respawning"));
         }
         Console.WriteLine("Winner: " + (end.isGameFinished ? end.resultText.text : "none"));
     }

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Keeps the last order (a target unit or a point) and walks toward it on the ground plane each
-/// frame, stopping within attackDistance of a target or about 1 unit of a point.
+/// frame, stopping within attackDistance of a target or about 1 unit of a point. A target in reach
+/// is swung at: swingTime of swinging (the Animator's "IsAttacking" set), then swingPause.
 /// </summary>
 public class AI : MonoBehaviour {
 
@@ -15,12 +16,20 @@ public class AI : MonoBehaviour {
 	public bool moveSlowlyTowardsFarTargets;
 	public Unit target;
 
+	const float swingTime = 0.5f;
+	const float swingPause = 0.5f;
+	// A unit that stopped at attackDistance is in reach, whatever the rounding of its last step.
+	const float reachTolerance = 0.01f;
+
 	bool hasPoint;
 	Vector3 point;
+	bool swinging;
+	Unit swingTarget;
+	float swingTimer;
 
-	// True only while attacking: the target lives and is within attackDistance.
+	// True only while attacking: during a swing at the current target.
 	public bool AttackAllowed {
-		get { return target != null && flatTo(target.transform.position).magnitude <= attackDistance; }
+		get { return swinging && target != null && target == swingTarget; }
 	}
 
 	public void moveToTarget(Unit unit) {
@@ -44,6 +53,7 @@ public class AI : MonoBehaviour {
 		if (target == null) {
 			target = null;
 		}
+		swing();
 		Vector3 way;
 		float stopAt;
 		if (target != null) {
@@ -70,6 +80,29 @@ public class AI : MonoBehaviour {
 		}
 		else {
 			transform.position += step;
+		}
+	}
+
+	void swing() {
+		swingTimer -= Time.deltaTime;
+		if (swingTimer > 0f) {
+			return;
+		}
+		Animator animator = GetComponent<Animator>();
+		if (swinging) {
+			swinging = false;
+			swingTimer = swingPause;
+			if (animator != null) {
+				animator.SetInteger("IsAttacking", 0);
+			}
+		}
+		else if (target != null && flatTo(target.transform.position).magnitude <= attackDistance + reachTolerance) {
+			swinging = true;
+			swingTarget = target;
+			swingTimer = swingTime;
+			if (animator != null) {
+				animator.SetInteger("IsAttacking", 1);
+			}
 		}
 	}
 

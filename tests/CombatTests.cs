@@ -36,20 +36,33 @@ public class CombatTests
         return w;
     }
 
+    static void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 60 && !done(); i++) EngineHost.Step();
+        Assert.True(done());
+    }
+
     [Fact]
-    public void AnAttackingSwordKillsAnUnarmouredEnemyAndOneKillIsReported()
+    public void OrderedUnitsSwingInReachAndOnlyASwingHurts()
     {
         TestHost.Start();
         Scenes.Add<SceneTimeFix>("SceneTimeFix");
-        GameObject red = Unit(1), blue = Unit(0, 5f);
-        EngineHost.Step();
+        GameObject red = Unit(1), blue = Unit(0, 6f);
+        Scenes.Add<UnitManager>("UnitManager").StartWork();
+        AI ai = red.GetComponent<AI>();
         Weapon sword = red.GetComponentInChildren<Weapon>(), blueSword = blue.GetComponentInChildren<Weapon>();
-        red.GetComponent<AI>().moveToTarget(blue.GetComponent<Unit>());
+        Until(() => ai.target != null);
+        Hit(sword, blue);
+        Assert.False(ai.AttackAllowed);
+        Until(() => Vector3.Distance(red.transform.position, blue.transform.position) < 1.51f);
+        Until(() => ai.AttackAllowed);
+        Assert.Equal(1, red.GetComponent<Animator>().GetInteger("IsAttacking"));
+        Until(() => !ai.AttackAllowed);
         Hit(sword, blue);
         Assert.Equal(100f, Hp(blue));
 
         CountKills();
-        blue.transform.position = new Vector3(1f, 0f, 0f);
+        Until(() => ai.AttackAllowed);
         Hit(sword, blue);
         EngineHost.Run(0.1f);
         Assert.True(blue.GetComponent<Unit>() == null && blue.GetComponent<AI>() == null);
@@ -57,6 +70,8 @@ public class CombatTests
         Assert.True(blueSword.deactivated);
         Assert.Null(blueSword.transform.parent);
         Assert.Equal(1, kills);
+        EngineHost.Run(1f);
+        Assert.False(ai.AttackAllowed);
     }
 
     [Fact]
