@@ -1,5 +1,5 @@
-// The start: does the engine player's part (resources, scenes, frames, a click) and prints what the
-// menu and a King of the Hill match show.
+// The start: does the engine player's part (resources, scenes, frames, clicks, contacts) and prints
+// what the menu and a King of the Hill match show.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -30,11 +30,18 @@ public static class Program
         }
         Console.WriteLine("Counts: blue " + GameObject.Find("BlueAmount").GetComponent<UnityEngine.UI.Text>().text + ", red " + GameObject.Find("RedAmount").GetComponent<UnityEngine.UI.Text>().text);
 
-        EngineHost.Click(GameObject.Find("PlayButton"));
-        EngineHost.Step();
+        // Play, open the equipment, pick the sword and the helmet, then King of the Hill.
+        foreach (string button in new[] { "PlayButton", "EquipmentButton", "WeaponButton", "HelmetToggle" })
+        {
+            EngineHost.Click(GameObject.Find(button));
+            EngineHost.Step();
+        }
         EngineHost.Click(GameObject.Find("KingOfTheHillPlayButton"));
         EngineHost.Run(1f);
         Console.WriteLine("Scene: " + SceneManager.GetActiveScene().name + ", " + KingOfTheHillData.playerPerTeam + " per team, capture time " + KingOfTheHillData.captureTime + " min");
+        CharacterMovementController player = Object.FindObjectOfType<CharacterMovementController>();
+        Console.WriteLine("Player: weapon " + (player.currentWeapon != null ? player.currentWeapon.name : "fists") + ", armour "
+            + string.Join(", ", Array.ConvertAll(player.GetComponentsInChildren<Armor>(), a => a.name)));
 
         KingOfTheHillGamePanel game = Object.FindObjectOfType<KingOfTheHillGamePanel>();
         EndGamePanel end = Object.FindObjectOfType<EndGamePanel>();

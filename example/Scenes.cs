@@ -10,7 +10,7 @@ public static class Scenes
 {
     public static void Register()
     {
-        EngineHost.RegisterScene("LoadingScene", () => Obj("LoadingScene").AddComponent<LoadingScene>());
+        EngineHost.RegisterScene("LoadingScene", StartUpScene);
         EngineHost.RegisterScene("MainMenu", MainMenuScene);
         EngineHost.RegisterScene("KingOfTheHill", KingOfTheHillScene);
     }
@@ -128,6 +128,54 @@ public static class Scenes
         return map;
     }
 
+    /// <summary>The start-up scene, which runs once: what persists from it (DontDestroyOnLoad) is made here.</summary>
+    static void StartUpScene()
+    {
+        Add<LoadingScene>("LoadingScene");
+        Add<SceneTimeFix>("SceneTimeFix");
+        Add<ScreenshotController>("ScreenshotController");
+    }
+
+    /// <summary>A blank piece of equipment: a prefab with a collider and a Rigidbody.</summary>
+    static T Gear<T>(string name, float scale) where T : Component
+    {
+        GameObject g = Prefab(name);
+        g.transform.localScale = new Vector3(scale, scale, scale);
+        g.AddComponent<BoxCollider>();
+        g.AddComponent<Rigidbody>();
+        return g.AddComponent<T>();
+    }
+
+    /// <summary>
+    /// The equipment panel and its weapon database: a sword, a bow with its arrow (weapons made at a
+    /// hundredth, as the match scales a chosen weapon ×100) and a shield.
+    /// </summary>
+    static EquipmentPanel NewEquipmentPanel(GameObject panel)
+    {
+        EquipmentPanel equipment = panel.AddComponent<EquipmentPanel>();
+        Weapon sword = Gear<Weapon>("Sword", 0.01f);
+        sword.type = WeaponType.ShortMeleeWeapon;
+        sword.damage = 25f;
+        DistanceWeapon bow = Gear<DistanceWeapon>("Bow", 0.01f);
+        bow.type = WeaponType.Bow;
+        bow.bulletSpawnPosition = Obj("BulletSpawn", bow.gameObject);
+        bow.bulletPrefab = Gear<Projectile>("Arrow", 1f).gameObject;
+        bow.bulletPrefab.GetComponent<Projectile>().damage = 10f;
+        equipment.weaponDatabase = ScriptableObject.CreateInstance<WeaponDatabase>();
+        equipment.weaponDatabase.weapons = new[] {
+            new WeaponDatabase.Weapon { prefab = sword.gameObject, id = 1, type = WeaponDatabase.Weapon.WType.Melee },
+            new WeaponDatabase.Weapon { prefab = bow.gameObject, id = 2, type = WeaponDatabase.Weapon.WType.Distance } };
+        equipment.weaponDatabase.shields = new[] { new WeaponDatabase.Shield { prefab = Gear<Shield>("Shield", 1f).gameObject } };
+        equipment.weaponButton = NewButton("WeaponButton", panel);
+        equipment.shieldButton = NewButton("ShieldButton", panel);
+        equipment.helmetToggle = Add<Toggle>("HelmetToggle", panel);
+        equipment.chestPlateToggle = Add<Toggle>("ChestPlateToggle", panel);
+        equipment.heavyChestPlateToggle = Add<Toggle>("HeavyChestPlateToggle", panel);
+        equipment.armPlateToggle = Add<Toggle>("ArmPlateToggle", panel);
+        equipment.legPlateToggle = Add<Toggle>("LegPlateToggle", panel);
+        return equipment;
+    }
+
     static void MainMenuScene()
     {
         GameObject canvas = Obj("Canvas");
@@ -137,7 +185,7 @@ public static class Scenes
         menu.releaseText.gameObject.AddComponent<TextButton>();
         menu.GameModeSelectionPanel = Obj("GameModeSelectionPanel", canvas);
         menu.equipmentPanel = Obj("EquipmentPanel", canvas);
-        EquipmentPanel equipment = menu.equipmentPanel.AddComponent<EquipmentPanel>();
+        EquipmentPanel equipment = NewEquipmentPanel(menu.equipmentPanel);
         NewButton("PlayButton", canvas).onClick.AddListener(menu.showGameModeSelectionPanel);
         NewButton("QuitButton", canvas).onClick.AddListener(menu.closeGame);
 
@@ -156,6 +204,7 @@ public static class Scenes
         play.fairTeams = Add<Toggle>("FairTeams", hill);
         play.fairTeams.isOn = true;
         play.equipmentPanel = equipment;
+        NewButton("EquipmentButton", hill).gameObject.AddComponent<SetActiveButton>().panel = menu.equipmentPanel;
 
         GameStatePanel state = Add<GameStatePanel>("GameStatePanel", canvas);
         state.blueAmountText = Label("BlueAmount", state.gameObject);
@@ -167,8 +216,6 @@ public static class Scenes
         environment.environmentLookPoint = Obj("EnvironmentLookPoint");
         environment.environmentLookPoint.transform.position = new Vector3(150, 0, 150);
         Add<EventSystem>("EventSystem");
-        Add<SceneTimeFix>("SceneTimeFix");
-        Add<ScreenshotController>("ScreenshotController");
     }
 
     public static Image NewImage(string name, GameObject parent)

@@ -17,4 +17,10 @@ public class MouseHoverDetection : MonoBehaviour, IPointerEnterHandler, IPointer
     {
         IsMouseOverGameObject = false;
     }
+
+    // A hidden element gets no pointer exit, and is not under the pointer either.
+    void OnDisable()
+    {
+        IsMouseOverGameObject = false;
+    }
 }

@@ -25,6 +25,7 @@ public class KingOfTheHillTests
     }
 
     static Unit[] Units(Unit.UnitType side) => Object.FindObjectsOfType<Unit>().Where(u => u.unitType == side && u.GetComponent<AI>() != null).ToArray();
+    static void Click(string name) { EngineHost.Click(GameObject.Find(name)); EngineHost.Step(); }
     static string Text(string name) => GameObject.Find(name).GetComponent<Text>().text;
     static string FlagMaterial(KingOfTheHillGamePanel game) => game.OwnerFlag.GetComponent<SkinnedMeshRenderer>().sharedMaterial.name;
 
@@ -53,20 +54,35 @@ public class KingOfTheHillTests
         play.respawnTime.value = 4;
         play.fairTeams.isOn = false;
         EquipmentPanel equipment = play.equipmentPanel;
-        equipment.selectedWeaponPrefab = Item<Weapon>("Axe");
-        equipment.selectedShieldPrefab = Item<Shield>("Buckler");
-        equipment.useHelmet = true;
-        equipment.useChestPlate = equipment.useHeavyChestPlate = equipment.useArmPlate = false;
-        equipment.useLegPlate = true;
+        Click("EquipmentButton");
+        Click("WeaponButton");
+        Click("ShieldButton");
+        Click("HelmetToggle");
+        Click("LegPlateToggle");
+        Assert.Equal("Sword", equipment.weaponButton.GetComponentInChildren<Text>().text);
         EngineHost.Click(play.gameObject);
         EngineHost.Step();
 
         Assert.Equal("KingOfTheHill", SceneManager.GetActiveScene().name);
         Assert.Same(maps.maps[1].prefab, KingOfTheHillData.mapPrefab);
         Assert.Equal((3, 2, 4, false), (KingOfTheHillData.playerPerTeam, KingOfTheHillData.captureTime, KingOfTheHillData.respawnTime, KingOfTheHillData.fairTeams));
-        Assert.Same(equipment.selectedWeaponPrefab, KingOfTheHillData.weaponPrefab);
-        Assert.Same(equipment.selectedShieldPrefab, KingOfTheHillData.shieldPrefab);
-        Assert.Equal((true, false, false, false, true), (KingOfTheHillData.useHelmet, KingOfTheHillData.useChestPlate, KingOfTheHillData.useHeavyChestPlate, KingOfTheHillData.useArmPlate, KingOfTheHillData.useLegPlate));
+        CharacterMovementController player = Object.FindObjectOfType<CharacterMovementController>();
+        Assert.Equal(("Sword(Clone)", "Shield(Clone)"), (player.currentWeapon.name, player.selectedShield.name));
+        Assert.Equal(Vector3.one, player.currentWeapon.transform.localScale * 0.01f);
+        Assert.Equal(new[] { "Helmet(Clone)", "RightLegPlate(Clone)", "LeftLegPlate(Clone)" }, player.GetComponentsInChildren<Armor>().Select(a => a.name));
+
+        SceneManager.LoadScene("MainMenu");
+        EngineHost.Step();
+        Click("PlayButton");
+        Click("EquipmentButton");
+        for (int i = 0; i < 3; i++) Click("WeaponButton");
+        Assert.Equal("None", Object.FindObjectOfType<EquipmentPanel>().weaponButton.GetComponentInChildren<Text>().text);
+        Click("KingOfTheHillPlayButton");
+        EngineHost.Step();
+        player = Object.FindObjectOfType<CharacterMovementController>();
+        Assert.Null(player.currentWeapon);
+        Assert.False(player.fistWeapon.GetComponent<Weapon>().deactivated);
+        Assert.Null(player.GetComponentInChildren<Armor>());
     }
 
     [Fact]

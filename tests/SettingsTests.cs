@@ -134,6 +134,7 @@ public class SettingsTests
         Assert.Equal("Mouse0", listener.currentKeyText.text);
 
         Controls.cameraUpKey = KeyCode.Z;
+        EngineHost.PointerEnter(confirm);
         EngineHost.Click(confirm);
         Assert.Equal(KeyCode.Mouse0, Controls.dropKey);
         Assert.Equal("Mouse0", Shown(drop));
@@ -178,6 +179,25 @@ public class SettingsTests
         EngineHost.Click(keySettings.backToMenuButton.gameObject);
         EngineHost.Step();
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void EscapeOpensThePauseMenuWithTimeStillAndClosesItWithTimeBack()
+    {
+        TestHost.Start();
+        PauseMenu pause = Scenes.NewPauseMenu();
+        Scenes.Add<CursorController>("CursorController");
+        Time.timeScale = 0.5f;
+        EngineHost.Step();
+        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+        EngineHost.Tap(KeyCode.Escape);
+        EngineHost.Run(0.05f);
+        Assert.True(pause.backGroundPanel.activeSelf);
+        Assert.Equal((0f, CursorLockMode.None), (Time.timeScale, Cursor.lockState));
+        EngineHost.Tap(KeyCode.Escape);
+        EngineHost.Run(0.05f);
+        Assert.False(pause.backGroundPanel.activeSelf);
+        Assert.Equal((0.5f, CursorLockMode.Locked), (Time.timeScale, Cursor.lockState));
     }
 
     [Fact]
