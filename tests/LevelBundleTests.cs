@@ -12,10 +12,12 @@ public class LevelBundleTests
 {
     static string Dir => Application.dataPath + "\\LevelBundles";
 
-    static string Level(string name, bool teamkill, int seed, string head = "")
+    static string Level(string name, bool teamkill, int seed, string head = "", params CustomBattleData.CustomBattleObject[] troops)
     {
         var data = new CustomBattleData { teamkillEnabled = teamkill };
         data.terrainData.seed = seed;
+        data.terrainData.type = CustomBattleData.CustomTerrainData.TerrainType.Christmasland;
+        data.objects.AddRange(troops);
         var w = new StringWriter();
         new XmlSerializer(typeof(CustomBattleData)).Serialize(w, data);
         string path = Path.Combine(Application.dataPath, name);
@@ -40,7 +42,7 @@ public class LevelBundleTests
         panel.scrollViewContent = panel.scrollView.content = Obj("Content", panel.gameObject).AddComponent<RectTransform>();
         panel.notExpandedSprite = closed;
         panel.expandedSprite = open;
-        panel.playerPrefab = Prefab("Player");
+        panel.playerPrefab = Resources.Load<GameObject>("Prefabs/Character");
         panel.targetPrefab = Prefab("Target");
         GameObject row = Prefab("BundleRow");
         row.AddComponent<RectTransform>().sizeDelta = new Vector2(200, 40);
@@ -139,6 +141,54 @@ public class LevelBundleTests
         Assert.Equal(enemies.ToDictionary(e => e.id, e => e.prefab), CustomBattleEditorRuntimeData.unitDictionary);
         EngineHost.Step();
         Assert.Equal("CustomBattleRuntime", SceneManager.GetActiveScene().name);
+    }
+
+    static CustomBattleData.CustomBattleObject Troop(int id, float x, float z) =>
+        new CustomBattleData.CustomBattleObject { id = id, position = new SerializableVector3(x, 3, z), rotation = new SerializableVector3(0, id * 90, 0) };
+
+    static void RuntimeScene()
+    {
+        CustomBattleRuntime runtime = Add<CustomBattleRuntime>("CustomBattleRuntime");
+        runtime.environmentGenerator = Generator();
+        runtime.unitManager = Add<UnitManager>("UnitManager");
+        NewHud();
+        NewPauseMenu();
+        Add<CursorController>("CursorController");
+    }
+
+    [Fact]
+    public void PlayingALevelBuildsItsTerrainTroopsAndPlayer()
+    {
+        TestHost.Start();
+        Add<SceneTimeFix>("SceneTimeFix");
+        EngineHost.Step();
+        Directory.CreateDirectory(Dir);
+        string[] levels = { Level("a.lvl", true, 1), Level("b.lvl", false, 5, "", Troop(1, 100, 100), Troop(3, 100, 104), Troop(2, 104, 100)) };
+        LevelBundleHelper.createBundle("C", "", levels, Path.Combine(Dir, "c.xml"));
+        EngineHost.RegisterScene("CustomBattleRuntime", RuntimeScene);
+        LoadPanel();
+        Click(Row("C").expandButton);
+        Click(UnityEngine.Object.FindObjectsOfType<LevelBundleLevelButton>().First(l => !l.data.teamkillEnabled));
+
+        Assert.Equal("CustomBattleRuntime", SceneManager.GetActiveScene().name);
+        GameObject terrain = GameObject.Find("Terrain");
+        Assert.Equal("Christmasland", terrain.GetComponent<MeshRenderer>().sharedMaterial.name);
+        Assert.Equal(Mathf.PerlinNoise(5 * 242.1f, 6 * 242.1f) * 3f, terrain.GetComponent<MeshFilter>().sharedMesh.vertices[1].y);
+        Unit[] troops = UnityEngine.Object.FindObjectsOfType<Unit>().Where(u => u.GetComponent<AI>() != null).ToArray();
+        Assert.Equal(new[] { "AllySwordsman(Clone) Blue (100.0, 3.0, 100.0) 90", "AllySpearman(Clone) Blue (100.0, 3.0, 104.0) 270", "EnemySwordsman(Clone) Red (104.0, 3.0, 100.0) 180" },
+            troops.Select(u => u.name + " " + u.unitType + " " + u.transform.position + " " + Mathf.Round(u.transform.eulerAngles.y)));
+        Vector3 player = UnityEngine.Object.FindObjectOfType<CharacterMovementController>().transform.position;
+        Assert.Equal((148.5f, 148.5f), (player.x, player.z));
+
+        AI blue = troops[0].GetComponent<AI>();
+        EngineHost.Run(0.5f);
+        Assert.Same(troops[2], blue.target);
+        for (int i = 0; i < 60 && !blue.AttackAllowed; i++) EngineHost.Step();
+        EngineHost.Collide(blue.GetComponentInChildren<Weapon>().gameObject, troops[1].gameObject, Vector3.zero);
+        Assert.NotNull(troops[1].GetComponent<Unit>());
+        EngineHost.Collide(blue.GetComponentInChildren<Weapon>().gameObject, troops[2].gameObject, Vector3.zero);
+        EngineHost.Step();
+        Assert.Null(troops[2].GetComponent<Unit>());
     }
 
     static T Btn<T>(string name, GameObject parent = null) where T : Component => NewButton(name, parent).gameObject.AddComponent<T>();
