@@ -292,9 +292,9 @@ public class CharacterMovementController : MonoBehaviour {
         }
 
         if (allSiegeWeapons != null && allSiegeWeapons.Length > 0) {
-            // Sorts every siege weapon by distance each frame and takes the nearest. Only that one
-            // is offered, even if it is taken and a free one is also in range.
-            GameObject closest = allSiegeWeapons.OrderBy(n => Vector3.Distance(gameObject.transform.position, n.transform.position)).ToArray()[0];
+            // Sorts every siege weapon still standing by distance each frame and takes the nearest.
+            // Only that one is offered, even if it is taken and a free one is also in range.
+            GameObject closest = allSiegeWeapons.Where(n => n != null).OrderBy(n => Vector3.Distance(gameObject.transform.position, n.transform.position)).FirstOrDefault();
             if (closest != null) {
                 // A weapon counts as taken while its controlUnit is set. Leaving a weapon clears
                 // controlUnit, which makes it available again.
@@ -403,9 +403,9 @@ public class CharacterMovementController : MonoBehaviour {
                         defaultCameraRotation, Time.deltaTime*5f);
                 }
 
-                // Turning speed is full only while movement has both x and z components; otherwise
-                // the mouse turns at half rate.
-                if ((movement.x != 0) && (movement.z != 0)) {
+                // Turning speed is full only while the character moves across the ground;
+                // otherwise the mouse turns at half rate.
+                if ((movement.x != 0) || (movement.z != 0)) {
                     gameObject.transform.Rotate(new Vector3(0,
                         rotationHorizontal,
                         0));
@@ -494,11 +494,11 @@ public class CharacterMovementController : MonoBehaviour {
             });
         } else {
             if (targetLine != null) {
-                Destroy(targetLine);
+                Destroy(targetLine.gameObject);
             }
         }
 
-        if ((movement.x != 0) && (movement.z != 0)) {
+        if ((movement.x != 0) || (movement.z != 0)) {
             //Walk
             an.SetBool("IsWalking", true);
         } else {
@@ -716,7 +716,7 @@ public class CharacterMovementController : MonoBehaviour {
     /// </summary>
     private void shootArrow(float power) {
         DistanceWeapon weap = currentWeapon.GetComponent<DistanceWeapon>();
-        Vector3 targetPoint = (gameObject.transform.right*30f);
+        Vector3 targetPoint = gameObject.transform.position + (gameObject.transform.right*30f);
         GameObject projectile = Instantiate(weap.bulletPrefab);
         Collider[] cols = gameObject.GetComponentsInChildren<Collider>();
         for (int i = 0; i < cols.Length; i++) {
@@ -726,7 +726,7 @@ public class CharacterMovementController : MonoBehaviour {
             gameObject.GetComponent<CharacterController>());
         projectile.layer = LayerMask.NameToLayer("Projectile_Collider");
         projectile.transform.position = weap.bulletSpawnPosition.transform.TransformPoint(Vector3.zero);
-        projectile.transform.LookAt(new Vector3(targetPoint.x, 0f, targetPoint.z));
+        projectile.transform.LookAt(new Vector3(targetPoint.x, gameObject.transform.position.y, targetPoint.z));
         if (weaponBehaviour == WeaponBehaviour.Crossbow) {
             projectile.transform.Rotate(new Vector3(-90f, 0f, 0f));
         } else if (weaponBehaviour == WeaponBehaviour.Bow) {

@@ -15,9 +15,13 @@ public class GladiatorArenaAmbience : MonoBehaviour {
 		source = gameObject.GetComponent<AudioSource>();
 		filter = gameObject.GetComponent<AudioChorusFilter>();
 
-		// Subscribes to a static event and never unsubscribes.
+		// Subscribes to a static event; OnDestroy unsubscribes.
 		KillNotifier.onEnemyKilled += OnNotification;
 
+	}
+
+	void OnDestroy () {
+		KillNotifier.onEnemyKilled -= OnNotification;
 	}
 
 	void OnNotification(object sender, System.EventArgs e){

@@ -28,8 +28,8 @@ public class GladiatorArenaScreen : MonoBehaviour {
 		backgroundImage.gameObject.SetActive(false);
 		newHighscoreImage.gameObject.SetActive(false);
         dedicatedPauseMenu.gameObject.SetActive(false);
-		// Counts every kill reported while the arena runs; the event is static and not
-		// unsubscribed.
+		// Counts every kill reported while the arena runs; the event is static, so OnDestroy
+		// unsubscribes.
 		KillNotifier.onEnemyKilled += OnNotification;
 
 		if(player.GetComponentInChildren<Shield>() != null){
@@ -49,6 +49,10 @@ public class GladiatorArenaScreen : MonoBehaviour {
 			EndGamePanel();
 			
 		}
+	}
+
+	void OnDestroy () {
+		KillNotifier.onEnemyKilled -= OnNotification;
 	}
 
 	void OnNotification(object sender, EventArgs e){

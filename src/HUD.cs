@@ -214,10 +214,9 @@ public class HUD : MonoBehaviour {
 
     public void autoLerpReload(float reloadTime)
     {
-        // Stopping by name does not match a coroutine started from an IEnumerator, so an earlier
-        // reload lerp can keep running alongside the new one.
+        // The lerp is started by name, so stopping by name ends an earlier reload lerp first.
         StopCoroutine("reloadLerp");
-        StartCoroutine(reloadLerp(reloadTime));
+        StartCoroutine("reloadLerp", reloadTime);
     }
 
     IEnumerator reloadLerp(float reloadTime)

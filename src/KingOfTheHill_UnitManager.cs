@@ -163,9 +163,8 @@ public class KingOfTheHill_UnitManager : UnitManager
                     {
                         try
                         {
-                            // If the index lies past the 100 flag points, the exception is
-                            // swallowed and that unit gets no order this pass.
-                            targetList.Add(new UnitJob(units[i], true, targetPointsArroundFlag[i]));
+                            // Past the 100 flag points, the points are used again from the first.
+                            targetList.Add(new UnitJob(units[i], true, targetPointsArroundFlag[i % targetPointsArroundFlag.Length]));
                         }
                         catch { }
                     }

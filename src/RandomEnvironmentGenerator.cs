@@ -74,11 +74,13 @@ public class RandomEnvironmentGenerator : MonoBehaviour
             }
         }
 
-        // Each index i is the corner of one quad, split into two triangles. The loop also runs on
-        // the last vertex of every row, so those quads stretch back across to the start of the
-        // next row.
+        // Each index i is the corner of one quad, split into two triangles. The last vertex of
+        // every row starts no quad.
         for (int i = 0; i < (meshData.vertices.Count - size - 1); i++)
         {
+            if ((i + 1) % size == 0)
+                continue;
+
             meshData.triangles.Add(i);
 
             meshData.triangles.Add(i + 1);
@@ -114,12 +116,12 @@ public class RandomEnvironmentGenerator : MonoBehaviour
                 break;
         }
 
-        // An entry in otherEnvironments overrides the built-in material. A second
-        // AddComponent<MeshRenderer> is called on the same object.
+        // An entry in otherEnvironments overrides the built-in material on the renderer that is
+        // already there.
         if(otherEnvironments.FirstOrDefault(n => n.type == type) != null)
         {
             EnvironmentSet newEnv = otherEnvironments.FirstOrDefault(n => n.type == type);
-            plane.AddComponent<MeshRenderer>().sharedMaterial = newEnv.terrainMaterial;
+            (plane.GetComponent<MeshRenderer>() ? plane.GetComponent<MeshRenderer>() : plane.AddComponent<MeshRenderer>()).sharedMaterial = newEnv.terrainMaterial;
         }
 
         // The collider has to exist before any scattering, because the hilly placement raycasts
@@ -301,7 +303,7 @@ public class RandomEnvironmentGenerator : MonoBehaviour
             if(otherEnvironments.FirstOrDefault(n => n.type == type) != null)
             {
                 EnvironmentSet newEnv = otherEnvironments.FirstOrDefault(n => n.type == type);
-                g.AddComponent<MeshRenderer>().sharedMaterial = newEnv.grassMaterial;
+                (g.GetComponent<MeshRenderer>() ? g.GetComponent<MeshRenderer>() : g.AddComponent<MeshRenderer>()).sharedMaterial = newEnv.grassMaterial;
             }
 
 			g.transform.SetParent(plane.transform);
@@ -425,15 +427,20 @@ public class RandomEnvironmentGenerator : MonoBehaviour
 
         List<GameObject> objectsThatAreValid = new List<GameObject>();
         Castle[] castles = FindObjectsOfType<Castle>();
-        // An object is kept once for each castle it is more than 75 units from. With several
-        // castles, duplicates can appear. With no castles, the list ends up empty.
+        // An object is kept once when it is more than 75 units from every castle. With no castles,
+        // the list ends up empty.
         for(int i = 0; i < castles.Length; i++)
         {
             for(int j = 0; j < treeObjects.Count; j++)
             {
                 if(Vector3.Distance(castles[i].transform.position, treeObjects[j].transform.position) > 75)
                 {
-                    objectsThatAreValid.Add(treeObjects[j]);
+                    if(i == 0)
+                        objectsThatAreValid.Add(treeObjects[j]);
+                }
+                else
+                {
+                    objectsThatAreValid.Remove(treeObjects[j]);
                 }
             }
         }

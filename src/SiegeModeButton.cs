@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
@@ -13,11 +14,13 @@ public class SiegeModeButton : MonoBehaviour
     {
         gameObject.GetComponent<Button>().onClick.AddListener(delegate
         {
-            // The handler is never removed, so it runs on every later scene load, and each click
-            // adds another one.
-            SceneManager.sceneLoaded += delegate (Scene arg0, LoadSceneMode arg1) {
+            // The handler removes itself once the editor is up, so later scene loads are left
+            // alone.
+            UnityAction<Scene, LoadSceneMode> onLoaded = null;
+            onLoaded = delegate (Scene arg0, LoadSceneMode arg1) {
                 if (arg0.name == "CustomBattleEditor"  && FindObjectOfType<CustomBattleEditor>() != null)
                 {
+                    SceneManager.sceneLoaded -= onLoaded;
                     int attempts = 1000;
                     // This busy-wait runs within one frame, so initialized changes only if
                     // something else sets it during the loop. It gives up after 1000 checks.
@@ -34,6 +37,7 @@ public class SiegeModeButton : MonoBehaviour
                     }
                 }
             };
+            SceneManager.sceneLoaded += onLoaded;
             AsyncOperation async = SceneManager.LoadSceneAsync("CustomBattleEditor");
             async.allowSceneActivation = true;
         });

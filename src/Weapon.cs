@@ -261,7 +261,7 @@ public class Weapon : MonoBehaviour {
 		secondLastOwner = null;
 		// A dropped weapon is removed after 50 to 60 seconds unless this is a custom battle with
 		// despawn turned off.
-		if (!stf.IsCustomBattleRuntime || !Settings.noDespawn) {
+		if (stf == null || !stf.IsCustomBattleRuntime || !Settings.noDespawn) {
 			Invoke("DestroyWeapon", Random.Range(50f, 60f));
 		}
 	}

@@ -16,7 +16,7 @@ public class LevelBundleTests
     {
         var data = new CustomBattleData { teamkillEnabled = teamkill };
         data.terrainData.seed = seed;
-        data.terrainData.type = CustomBattleData.CustomTerrainData.TerrainType.Christmasland;
+        data.terrainData.type = CustomBattleData.CustomTerrainData.TerrainType.Grassland;
         data.objects.AddRange(troops);
         var w = new StringWriter();
         new XmlSerializer(typeof(CustomBattleData)).Serialize(w, data);
@@ -146,10 +146,14 @@ public class LevelBundleTests
     static CustomBattleData.CustomBattleObject Troop(int id, float x, float z) =>
         new CustomBattleData.CustomBattleObject { id = id, position = new SerializableVector3(x, 3, z), rotation = new SerializableVector3(0, id * 90, 0) };
 
+    static readonly float[] Castles = { 75, 225 };
+
     static void RuntimeScene()
     {
         CustomBattleRuntime runtime = Add<CustomBattleRuntime>("CustomBattleRuntime");
         runtime.environmentGenerator = Generator();
+        runtime.environmentGenerator.otherEnvironments[0].type = CustomBattleData.CustomTerrainData.TerrainType.Grassland;
+        foreach (float at in Castles) Add<Castle>("Castle").transform.position = new Vector3(at, 0, at);
         runtime.unitManager = Add<UnitManager>("UnitManager");
         NewHud();
         NewPauseMenu();
@@ -174,6 +178,11 @@ public class LevelBundleTests
         GameObject terrain = GameObject.Find("Terrain");
         Assert.Equal("Christmasland", terrain.GetComponent<MeshRenderer>().sharedMaterial.name);
         Assert.Equal(Mathf.PerlinNoise(5 * 242.1f, 6 * 242.1f) * 3f, terrain.GetComponent<MeshFilter>().sharedMesh.vertices[1].y);
+        Assert.Equal(99 * 99 * 6, terrain.GetComponent<MeshFilter>().sharedMesh.triangles.Length);
+        GameObject[] nearCastles = GameObject.FindGameObjectsWithTag("Tree");
+        Assert.NotEmpty(nearCastles);
+        Assert.All(nearCastles, t => Assert.True(Castles.Min(c => Vector3.Distance(t.transform.position, new Vector3(c, 0, c))) <= 75));
+        Assert.Equal((100 - nearCastles.Length) * 8, terrain.GetComponents<MeshCollider>()[1].sharedMesh.vertexCount);
         Unit[] troops = UnityEngine.Object.FindObjectsOfType<Unit>().Where(u => u.GetComponent<AI>() != null).ToArray();
         Assert.Equal(new[] { "AllySwordsman(Clone) Blue (100.0, 3.0, 100.0) 90", "AllySpearman(Clone) Blue (100.0, 3.0, 104.0) 270", "EnemySwordsman(Clone) Red (104.0, 3.0, 100.0) 180" },
             troops.Select(u => u.name + " " + u.unitType + " " + u.transform.position + " " + Mathf.Round(u.transform.eulerAngles.y)));
@@ -254,6 +263,9 @@ public class LevelBundleTests
         EngineHost.Step();
         Click("Load");
         Assert.Equal("CustomBattleRuntime", SceneManager.GetActiveScene().name);
+        SceneManager.LoadScene("CustomBattleEditor");
+        EngineHost.Step();
+        Assert.Equal(0, UnityEngine.Object.FindObjectOfType<CustomBattleEditor>().gamemodeDropdown.value);
     }
 
     [Fact]

@@ -281,5 +281,11 @@ public class PlayerTests
         EngineHost.Run(5f, 0.1f);
         Assert.Equal(0f, ballista.shootTimer);
         Assert.False(hud.reloadBackground.activeSelf);
+
+        Tap(KeyCode.G);
+        Object.Destroy(ballista.gameObject);
+        hwacha.transform.position = new Vector3(24f, 0f, 0f);
+        Man(p, new Vector3(28f, 0f, 0f));
+        Assert.Same(p.GetComponent<Unit>(), hwacha.controlUnit);
     }
 }

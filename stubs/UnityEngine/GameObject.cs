@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (no rendering): GameObject (components, activation, tag and layer, finding).
+// Stand-in for the Unity engine (no rendering): GameObject (components, one renderer each, activation, tag and layer, finding).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -49,6 +49,11 @@ namespace UnityEngine
         internal Component Add(Type t, bool require)
         {
             if (t == typeof(RectTransform)) return transform as RectTransform ?? transform.ToRect();
+            if (typeof(Renderer).IsAssignableFrom(t) && GetComponent(typeof(Renderer)) != null)
+            {
+                Debug.LogError("Can't add component '" + t.Name + "' to " + name + " because such a component is already added to the game object!");
+                return null;
+            }
             if (require)
                 foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
                     if (!r.type.IsAbstract && GetComponent(r.type) == null) Add(r.type, true);

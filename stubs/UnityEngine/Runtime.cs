@@ -207,16 +207,23 @@ namespace UnityEngine
             }
             else if (o is Component c)
             {
-                Disable(c);
+                End(c);
                 c.destroyed = true;
                 c.go.components.Remove(c);
             }
             else o.destroyed = true;
         }
 
+        // OnDisable, then OnDestroy for a behaviour that has woken.
+        static void End(Component c)
+        {
+            Disable(c);
+            if (c is Behaviour b && b.awoken) Send(b, "OnDestroy");
+        }
+
         static void Kill(GameObject g)
         {
-            foreach (Component c in g.components.ToArray()) Disable(c);
+            foreach (Component c in g.components.ToArray()) End(c);
             foreach (Transform t in g.transform) Kill(t.gameObject);
             g.destroyed = true;
             foreach (Component c in g.components) c.destroyed = true;
