@@ -197,6 +197,7 @@ public class Weapon : MonoBehaviour {
 									colOwner.GetComponent<CharacterBodyParts>().createCompleteRagdoll();
 								}
 								colOwner.GetComponent<HealthComponent>().addDamage(dmg);
+								damageCooldown = 0.3f;
 							}
 						}
 						else {
