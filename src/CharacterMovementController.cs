@@ -35,7 +35,7 @@ public class CharacterMovementController : MonoBehaviour {
 
     HUD hud;
 
-    Shield sShield;
+    Shield nearbyShield;
 
     float currentAimDistance = 10f;
 
@@ -96,13 +96,13 @@ public class CharacterMovementController : MonoBehaviour {
     }
 
     private void getAllSiegeWeapons() {
-        Ballista_AI[] BallistaS = FindObjectsOfType<Ballista_AI>();
-        Catapult_AI[] CatapultS = FindObjectsOfType<Catapult_AI>();
-        Hwacha_AI[] HwachaS = FindObjectsOfType<Hwacha_AI>();
+        Ballista_AI[] ballistas = FindObjectsOfType<Ballista_AI>();
+        Catapult_AI[] catapults = FindObjectsOfType<Catapult_AI>();
+        Hwacha_AI[] hwachas = FindObjectsOfType<Hwacha_AI>();
         List<GameObject> siegeWeapons = new List<GameObject>();
-        BallistaS.ToList().ForEach(n => { siegeWeapons.Add(n.gameObject); });
-        CatapultS.ToList().ForEach(n => { siegeWeapons.Add(n.gameObject); });
-        HwachaS.ToList().ForEach(n => { siegeWeapons.Add(n.gameObject); });
+        ballistas.ToList().ForEach(n => { siegeWeapons.Add(n.gameObject); });
+        catapults.ToList().ForEach(n => { siegeWeapons.Add(n.gameObject); });
+        hwachas.ToList().ForEach(n => { siegeWeapons.Add(n.gameObject); });
         allSiegeWeapons = siegeWeapons.ToArray();
     }
 
@@ -452,11 +452,11 @@ public class CharacterMovementController : MonoBehaviour {
 
         // Shields can be picked up only with a melee weapon, because ranged weapons release the
         // held shield when picked up.
-        if (sShield != null) {
+        if (nearbyShield != null) {
             if (weaponBehaviour == WeaponBehaviour.Melee) {
-                hud.showPickupShieldInfo(sShield);
+                hud.showPickupShieldInfo(nearbyShield);
                 if (Input.GetKeyDown(Controls.pickupShieldKey)) {
-                    pickupShield(sShield);
+                    pickupShield(nearbyShield);
                     hud.hidePickupShieldInfo();
                 }
             }
@@ -522,8 +522,8 @@ public class CharacterMovementController : MonoBehaviour {
     /// <summary>
     /// Coroutine that finds the nearest free shield within 2.5 units. A shield counts as free only
     /// when it has no parent. It yields once after the search and once per shield checked, so a
-    /// scan spreads over several frames and sShield can lag behind by that many frames. A shield
-    /// destroyed mid-scan is skipped by the null check.
+    /// scan spreads over several frames and nearbyShield can lag behind by that many frames. A
+    /// shield destroyed mid-scan is skipped by the null check.
     /// </summary>
     IEnumerator shieldUpdate() {
         while (true) {
@@ -534,19 +534,19 @@ public class CharacterMovementController : MonoBehaviour {
 
             foreach (var shield in shields) {
                 if (shield != null && shield.transform.parent == null &&
-                    Vector3.Distance(gameObject.gameObject.transform.position, shield.transform.position) < 2.5f) {
+                    Vector3.Distance(gameObject.transform.position, shield.transform.position) < 2.5f) {
                     if (selectedShield == null) {
                         selectedShield = shield;
                     } else {
-                        if (Vector3.Distance(gameObject.gameObject.transform.position, selectedShield.transform.position)
-                            > Vector3.Distance(gameObject.gameObject.transform.position, shield.transform.position)) {
+                        if (Vector3.Distance(gameObject.transform.position, selectedShield.transform.position)
+                            > Vector3.Distance(gameObject.transform.position, shield.transform.position)) {
                             selectedShield = shield;
                         }
                     }
                 }
                 yield return null;
             }
-            sShield = selectedShield;
+            nearbyShield = selectedShield;
             yield return null;
         }
     }

@@ -3,7 +3,7 @@ using UnityEngine;
 public class FlyCamera : MonoBehaviour {
 
 	const float cameraSensitivity = 90;
-	const float climSpeed = 4.0f;
+	const float climbSpeed = 4.0f;
 	const float normalMoveSpeed = 10.0f;
 	const float slowMoveFactor = 0.5f;
 	const float fastMoveFactor = 5;
@@ -46,12 +46,12 @@ public class FlyCamera : MonoBehaviour {
 		
 		if (Input.GetKey(Controls.cameraUpKey))
 		{
-			gameObject.transform.position += transform.up * climSpeed * targetDeltaTime;
+			gameObject.transform.position += transform.up * climbSpeed * targetDeltaTime;
 		}
 		
 		if (Input.GetKey(Controls.cameraDownKey))
 		{
-			gameObject.transform.position -= transform.up * climSpeed * targetDeltaTime;
+			gameObject.transform.position -= transform.up * climbSpeed * targetDeltaTime;
 		}
 	}
 }

@@ -19,8 +19,8 @@ public class KingOfTheHillGamePanel : MonoBehaviour
     private GameObject[] bluePlayers;
     private GameObject[] redPlayers;
 
-    private GameObject[] cbp;
-    private GameObject[] crp;
+    private GameObject[] spawnedBluePlayers;
+    private GameObject[] spawnedRedPlayers;
     private GameObject player;
 
     [Header("UI")]
@@ -235,22 +235,22 @@ public class KingOfTheHillGamePanel : MonoBehaviour
 
         // Start respawn behaviour. 
         // Set array for checking not instantiated units
-        cbp = new GameObject[bluePlayers.Length - 1];
-        crp = new GameObject[redPlayers.Length];
+        spawnedBluePlayers = new GameObject[bluePlayers.Length - 1];
+        spawnedRedPlayers = new GameObject[redPlayers.Length];
 
         // -1 because of player
-        for (int i = 0; i < cbp.Length; i++)
+        for (int i = 0; i < spawnedBluePlayers.Length; i++)
         {
             // Units spawn far away and are then moved onto a spawn point, so they do not appear at
             // the origin.
-            cbp[i] = Instantiate(bluePlayers[i], new Vector3(10000, 10000, 10000), bluePlayers[i].transform.rotation);
-            placePlayer(cbp[i]);
+            spawnedBluePlayers[i] = Instantiate(bluePlayers[i], new Vector3(10000, 10000, 10000), bluePlayers[i].transform.rotation);
+            placePlayer(spawnedBluePlayers[i]);
         }
 
-        for (int i = 0; i < crp.Length; i++)
+        for (int i = 0; i < spawnedRedPlayers.Length; i++)
         {
-            crp[i] = Instantiate(redPlayers[i], new Vector3(10000, 10000, 10000), redPlayers[i].transform.rotation);
-            placePlayer(crp[i]);
+            spawnedRedPlayers[i] = Instantiate(redPlayers[i], new Vector3(10000, 10000, 10000), redPlayers[i].transform.rotation);
+            placePlayer(spawnedRedPlayers[i]);
         }
 
         player = Instantiate(Resources.Load<GameObject>("Prefabs/Character"), new Vector3(10000, 10000, 10000), Quaternion.identity);
@@ -267,8 +267,8 @@ public class KingOfTheHillGamePanel : MonoBehaviour
 
         hillOwner = HillOwner.None;
 
-        // This must start after cbp and crp exist, because the coroutine sizes its flags from
-        // them.
+        // This must start after spawnedBluePlayers and spawnedRedPlayers exist, because the
+        // coroutine sizes its flags from them.
         StartCoroutine(respawnUpdate());
 
         // finish game setup, resume behaviour
@@ -288,7 +288,7 @@ public class KingOfTheHillGamePanel : MonoBehaviour
         {
             // The player always uses the blue spawn points, raised 0.3 units. Each call also turns
             // the player a further 90 degrees.
-            player.transform.position = new Vector3(spawnPoints_blue[blueSpawnPointAmount].x, spawnPoints_blue[blueSpawnPointAmount].y + 0.3f, spawnPoints_blue[blueSpawnPointAmount].z);
+            player.transform.position = new Vector3(spawnPoints_blue[blueSpawnPointIndex].x, spawnPoints_blue[blueSpawnPointIndex].y + 0.3f, spawnPoints_blue[blueSpawnPointIndex].z);
             player.transform.Rotate(0, 90, 0);
 
             // weapon
@@ -374,47 +374,47 @@ public class KingOfTheHillGamePanel : MonoBehaviour
 
             // A shared cursor walks the shuffled spawn points. When it wraps around, the list is
             // reshuffled so the order changes every cycle.
-            blueSpawnPointAmount++;
+            blueSpawnPointIndex++;
 
-            if (blueSpawnPointAmount >= this.spawnPoints_blue.Length)
+            if (blueSpawnPointIndex >= this.spawnPoints_blue.Length)
             {
                 spawnPoints_blue = spawnPoints_blue.shuffleArray();
-                blueSpawnPointAmount = 0;
+                blueSpawnPointIndex = 0;
             }
         }
         else
         {
             if (player.GetComponent<Unit>().unitType == Unit.UnitType.Blue)
             {
-                player.transform.position = spawnPoints_blue[blueSpawnPointAmount];
-                blueSpawnPointAmount++;
+                player.transform.position = spawnPoints_blue[blueSpawnPointIndex];
+                blueSpawnPointIndex++;
 
-                if (blueSpawnPointAmount >= this.spawnPoints_blue.Length)
+                if (blueSpawnPointIndex >= this.spawnPoints_blue.Length)
                 {
                     spawnPoints_blue = spawnPoints_blue.shuffleArray();
-                    blueSpawnPointAmount = 0;
+                    blueSpawnPointIndex = 0;
                 }
             }
             else
             {
-                player.transform.position = spawnPoints_red[redSpawnPointAmount];
-                redSpawnPointAmount++;
+                player.transform.position = spawnPoints_red[redSpawnPointIndex];
+                redSpawnPointIndex++;
 
-                if (redSpawnPointAmount >= this.spawnPoints_red.Length)
+                if (redSpawnPointIndex >= this.spawnPoints_red.Length)
                 {
                     spawnPoints_red = spawnPoints_red.shuffleArray();
-                    redSpawnPointAmount = 0;
+                    redSpawnPointIndex = 0;
                 }
             }
         }
     }
 
-    int blueSpawnPointAmount;
-    int redSpawnPointAmount;
+    int blueSpawnPointIndex;
+    int redSpawnPointIndex;
 
-    bool[] cbpr;
-    bool[] crpr;
-    bool pr;
+    bool[] blueRespawnPending;
+    bool[] redRespawnPending;
+    bool playerRespawnPending;
 
     /// <summary>
     /// Waits respawnTime, then rebuilds the player, or the AI in slot index of the given team, and
@@ -435,45 +435,46 @@ public class KingOfTheHillGamePanel : MonoBehaviour
             placePlayer(this.player);
             // The flag is cleared only after the new player exists, so the watcher does not start
             // a second respawn.
-            pr = false;
+            playerRespawnPending = false;
 
             yield break;
         }
 
         if (blue)
         {
-            cbp[index] = Instantiate(bluePlayers[index], new Vector3(10000, 10000, 10000), bluePlayers[index].transform.rotation);
-            placePlayer(cbp[index]);
-            cbpr[index] = false;
+            spawnedBluePlayers[index] = Instantiate(bluePlayers[index], new Vector3(10000, 10000, 10000), bluePlayers[index].transform.rotation);
+            placePlayer(spawnedBluePlayers[index]);
+            blueRespawnPending[index] = false;
         }
         else
         {
-            crp[index] = Instantiate(redPlayers[index], new Vector3(10000, 10000, 10000), redPlayers[index].transform.rotation);
-            placePlayer(crp[index]);
-            crpr[index] = false;
+            spawnedRedPlayers[index] = Instantiate(redPlayers[index], new Vector3(10000, 10000, 10000), redPlayers[index].transform.rotation);
+            placePlayer(spawnedRedPlayers[index]);
+            redRespawnPending[index] = false;
         }
     }
 
     /// <summary>
-    /// Watches every slot and starts at most one delayed respawn per dead slot. The cbpr, crpr and
-    /// pr flags stop duplicate respawns. It checks only one slot per frame.
+    /// Watches every slot and starts at most one delayed respawn per dead slot. The
+    /// blueRespawnPending, redRespawnPending and playerRespawnPending flags stop duplicate
+    /// respawns. It checks only one slot per frame.
     /// </summary>
     IEnumerator respawnUpdate()
     {
-        cbpr = new bool[cbp.Length];
-        crpr = new bool[crp.Length];
-        pr = false;
+        blueRespawnPending = new bool[spawnedBluePlayers.Length];
+        redRespawnPending = new bool[spawnedRedPlayers.Length];
+        playerRespawnPending = false;
 
         while (true)
         {
-            for (int i = 0; i < cbp.Length; i++)
+            for (int i = 0; i < spawnedBluePlayers.Length; i++)
             {
                 // A slot whose object is gone, or has lost its Unit component, is treated as dead.
-                if (cbp[i] == null || cbp[i].GetComponent<Unit>() == null)
+                if (spawnedBluePlayers[i] == null || spawnedBluePlayers[i].GetComponent<Unit>() == null)
                 {
-                    if (!cbpr[i])
+                    if (!blueRespawnPending[i])
                     {
-                        cbpr[i] = true;
+                        blueRespawnPending[i] = true;
                         StartCoroutine(respawnPlayer(true, i, false));
                     }
                 }
@@ -481,13 +482,13 @@ public class KingOfTheHillGamePanel : MonoBehaviour
                 yield return new WaitForEndOfFrame();
             }
 
-            for (int i = 0; i < crp.Length; i++)
+            for (int i = 0; i < spawnedRedPlayers.Length; i++)
             {
-                if (crp[i] == null || crp[i].GetComponent<Unit>() == null)
+                if (spawnedRedPlayers[i] == null || spawnedRedPlayers[i].GetComponent<Unit>() == null)
                 {
-                    if (!crpr[i])
+                    if (!redRespawnPending[i])
                     {
-                        crpr[i] = true;
+                        redRespawnPending[i] = true;
                         StartCoroutine(respawnPlayer(false, i, false));
                     }
                 }
@@ -498,9 +499,9 @@ public class KingOfTheHillGamePanel : MonoBehaviour
             // check if player unit is still there
             if(player == null || player.GetComponent<CharacterMovementController>() == null)
             {
-                if(!pr)
+                if(!playerRespawnPending)
                 {
-                    pr = true;
+                    playerRespawnPending = true;
                     StartCoroutine(respawnPlayer(false, -1, true));
 
                     respawnPanel.SetActive(true);

@@ -13,7 +13,7 @@ public class KingOfTheHill_UnitManager : UnitManager
     /// near the flag.
     /// </summary>
     KingOfTheHillGamePanel kingOfTheHillPanel;
-    Vector3[] targetPointsArroundFlag;
+    Vector3[] targetPointsAroundFlag;
 
     void Awake()
     {
@@ -30,9 +30,9 @@ public class KingOfTheHill_UnitManager : UnitManager
 
         // There are 100 fixed random points in a 15×15 square around the flag. A unit takes the
         // point at its own index in the found-units array.
-        targetPointsArroundFlag = new Vector3[100];
+        targetPointsAroundFlag = new Vector3[100];
 
-        for (int i = 0; i < targetPointsArroundFlag.Length; i++)
+        for (int i = 0; i < targetPointsAroundFlag.Length; i++)
         {
             float targetX = kingOfTheHillPanel.OwnerFlag.transform.TransformPoint(Vector3.zero).x + UnityEngine.Random.Range(-7.5f, 7.5f);
             float targetZ = kingOfTheHillPanel.OwnerFlag.transform.TransformPoint(Vector3.zero).z + UnityEngine.Random.Range(-7.5f, 7.5f);
@@ -45,7 +45,7 @@ public class KingOfTheHill_UnitManager : UnitManager
                 targetY = hit.point.y;
             }
 
-            targetPointsArroundFlag[i] = new Vector3(targetX, targetY, targetZ);
+            targetPointsAroundFlag[i] = new Vector3(targetX, targetY, targetZ);
         }
 
         StartCoroutine(slowUpdate());
@@ -164,7 +164,7 @@ public class KingOfTheHill_UnitManager : UnitManager
                         try
                         {
                             // Past the 100 flag points, the points are used again from the first.
-                            targetList.Add(new UnitJob(units[i], true, targetPointsArroundFlag[i % targetPointsArroundFlag.Length]));
+                            targetList.Add(new UnitJob(units[i], true, targetPointsAroundFlag[i % targetPointsAroundFlag.Length]));
                         }
                         catch { }
                     }

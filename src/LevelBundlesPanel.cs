@@ -66,8 +66,8 @@ public class LevelBundlesPanel : MonoBehaviour
             if (t != scrollViewContent.transform)
                 Destroy(t.gameObject);
 
-        // Despite the name, this is the running vertical offset and is always zero or negative.
-        float xSize = 0;
+        // The running vertical offset, always zero or negative.
+        float yOffset = 0;
 
         for (int i=0; i<installedBundles.Count; i++)
         {
@@ -76,8 +76,8 @@ public class LevelBundlesPanel : MonoBehaviour
             bundle.transform.localScale = new Vector3(1, 1, 1);
             // Example: a 40-high row at offset 0 is centred at y = -20, and the offset then moves
             // to -40.
-            bundle.GetComponent<RectTransform>().anchoredPosition = new Vector2(bundle.GetComponent<RectTransform>().sizeDelta.x / 2f, xSize - bundle.GetComponent<RectTransform>().sizeDelta.y / 2f);
-            xSize -= bundle.GetComponent<RectTransform>().sizeDelta.y;
+            bundle.GetComponent<RectTransform>().anchoredPosition = new Vector2(bundle.GetComponent<RectTransform>().sizeDelta.x / 2f, yOffset - bundle.GetComponent<RectTransform>().sizeDelta.y / 2f);
+            yOffset -= bundle.GetComponent<RectTransform>().sizeDelta.y;
 
             bundle.GetComponent<LevelBundlePrefab>().bundle = installedBundles[i];
             bundle.GetComponent<LevelBundlePrefab>().index = i;
@@ -93,8 +93,8 @@ public class LevelBundlesPanel : MonoBehaviour
                     GameObject levelPrefab = Instantiate(bundleLevelPrefab);
                     levelPrefab.transform.SetParent(scrollViewContent.transform);
                     levelPrefab.transform.localScale = new Vector3(1, 1, 1);
-                    levelPrefab.GetComponent<RectTransform>().anchoredPosition = new Vector2(levelPrefab.GetComponent<RectTransform>().sizeDelta.x / 2f, xSize - levelPrefab.GetComponent<RectTransform>().sizeDelta.y / 2f);
-                    xSize -= levelPrefab.GetComponent<RectTransform>().sizeDelta.y;
+                    levelPrefab.GetComponent<RectTransform>().anchoredPosition = new Vector2(levelPrefab.GetComponent<RectTransform>().sizeDelta.x / 2f, yOffset - levelPrefab.GetComponent<RectTransform>().sizeDelta.y / 2f);
+                    yOffset -= levelPrefab.GetComponent<RectTransform>().sizeDelta.y;
 
                     levelPrefab.GetComponentInChildren<Button>().gameObject.AddComponent<LevelBundleLevelButton>().data = installedBundles[i].levels[k].levelData;
                     levelPrefab.GetComponentInChildren<Text>().text = installedBundles[i].levels[k].levelName;
@@ -106,11 +106,11 @@ public class LevelBundlesPanel : MonoBehaviour
             }
 
             // A 5-unit gap follows each bundle together with its levels.
-            xSize -= margin;
+            yOffset -= margin;
         }
 
         // The content height is the total stacked height, so the scroll view can reach the last
         // row.
-        scrollViewContent.sizeDelta = new Vector2(scrollViewContent.sizeDelta.x, Mathf.Abs(xSize));
+        scrollViewContent.sizeDelta = new Vector2(scrollViewContent.sizeDelta.x, Mathf.Abs(yOffset));
     }
 }

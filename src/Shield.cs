@@ -22,8 +22,8 @@ public class Shield : MonoBehaviour {
         body.isKinematic = false;
         body.useGravity = true;
         // Removed after 50 to 60 seconds unless this is a custom battle with despawn turned off.
-        SceneTimeFix stf = FindObjectOfType<SceneTimeFix>();
-        if (stf == null || !stf.IsCustomBattleRuntime || !Settings.noDespawn) {
+        SceneTimeFix sceneTimeFix = FindObjectOfType<SceneTimeFix>();
+        if (sceneTimeFix == null || !sceneTimeFix.IsCustomBattleRuntime || !Settings.noDespawn) {
             Invoke("DestroyShield", Random.Range(50f, 60f));
         }
     }

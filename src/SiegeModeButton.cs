@@ -17,8 +17,8 @@ public class SiegeModeButton : MonoBehaviour
             // The handler removes itself once the editor is up, so later scene loads are left
             // alone.
             UnityAction<Scene, LoadSceneMode> onLoaded = null;
-            onLoaded = delegate (Scene arg0, LoadSceneMode arg1) {
-                if (arg0.name == "CustomBattleEditor"  && FindObjectOfType<CustomBattleEditor>() != null)
+            onLoaded = delegate (Scene scene, LoadSceneMode mode) {
+                if (scene.name == "CustomBattleEditor"  && FindObjectOfType<CustomBattleEditor>() != null)
                 {
                     SceneManager.sceneLoaded -= onLoaded;
                     int attempts = 1000;

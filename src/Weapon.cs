@@ -35,7 +35,7 @@ public class Weapon : MonoBehaviour {
 	public bool blockStart = false;
     public const bool hitOnAnimateOnly = true;
 
-    private SceneTimeFix stf;
+    private SceneTimeFix sceneTimeFix;
 
 	public virtual void Start() {
 		if (blockStart) {
@@ -59,7 +59,7 @@ public class Weapon : MonoBehaviour {
 			currentOwner = gameObject.transform.root.gameObject;
 		}
 
-		stf = FindObjectOfType<SceneTimeFix>();
+		sceneTimeFix = FindObjectOfType<SceneTimeFix>();
     }
 
 	public virtual void Update() {
@@ -262,7 +262,7 @@ public class Weapon : MonoBehaviour {
 		secondLastOwner = null;
 		// A dropped weapon is removed after 50 to 60 seconds unless this is a custom battle with
 		// despawn turned off.
-		if (stf == null || !stf.IsCustomBattleRuntime || !Settings.noDespawn) {
+		if (sceneTimeFix == null || !sceneTimeFix.IsCustomBattleRuntime || !Settings.noDespawn) {
 			Invoke("DestroyWeapon", Random.Range(50f, 60f));
 		}
 	}
