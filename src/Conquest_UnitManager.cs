@@ -112,9 +112,7 @@ public class Conquest_UnitManager : UnitManager {
                     yield return null;
                 }
                 else {
-                    bool furtherIterate = false;
-                    try { furtherIterate = units[i].GetComponent<AI>().moveSlowlyTowardsFarTargets; } catch { }
-                    if (selected == null && (!furtherIterate || furtherIterate && true)) {
+                    if (selected == null) {
                         //find nearest flag, not belonging to own team
                         try {
                             int nearestFlagIndex = getNearestFlagIndex(units[i].transform.position, units[i].unitType);

@@ -36,31 +36,24 @@ public class EnemyDatabase : ScriptableObject {
 	}
 	
 	public EnemyDatabaseEnemy[] getKingOfTheHillRedUnits(){
-		var allowsInKingOfTheHill = true;
 		// Same filter as the red roster plus the king-of-the-hill flag; units with that flag
 		// cleared are left out.
-		return enemies.Where (n => n.type == Unit.UnitType.Red && n.prefab != null && n.allowInKingOfTheHill == allowsInKingOfTheHill).ToArray();
+		return enemies.Where (n => n.type == Unit.UnitType.Red && n.prefab != null && n.allowInKingOfTheHill).ToArray();
 	}
 	
 	
 	public EnemyDatabaseEnemy[] getKingOfTheHillBlueUnits(){
-		
-		var allowsInKingOfTheHill = true;
-		return enemies.Where (n => n.type == Unit.UnitType.Blue && n.prefab != null && n.allowInKingOfTheHill == allowsInKingOfTheHill).ToArray();
+		return enemies.Where (n => n.type == Unit.UnitType.Blue && n.prefab != null && n.allowInKingOfTheHill).ToArray();
 	}
 
 	public EnemyDatabaseEnemy[] getConquestRedUnits(){
-		
-		var allowsInConquest = true;
 		// Same filter as the red roster plus the conquest flag.
-		return enemies.Where (n => n.type == Unit.UnitType.Red && n.prefab != null && n.allowInConquest == allowsInConquest).ToArray();
+		return enemies.Where (n => n.type == Unit.UnitType.Red && n.prefab != null && n.allowInConquest).ToArray();
 	}
 	
 	
 	public EnemyDatabaseEnemy[] getConquestBlueUnits(){
-		
-		var allowsInConquest = true;
-		return enemies.Where (n => n.type == Unit.UnitType.Blue && n.prefab != null && n.allowInConquest == allowsInConquest).ToArray();
+		return enemies.Where (n => n.type == Unit.UnitType.Blue && n.prefab != null && n.allowInConquest).ToArray();
 	}
 	
 	// Database

@@ -37,15 +37,12 @@ public class KeyButton : MonoBehaviour {
 	public static KeyCode getValue(string controlsName){
 
 		FieldInfo f;
-		KeyCode returnCode;
 
-		f = typeof(Controls).GetField(controlsName) as FieldInfo;
+		f = typeof(Controls).GetField(controlsName);
 
 		if(f == null) { print(controlsName + " does not exist!"); return 0; }
 		
-		returnCode = (KeyCode)f.GetValue(null);
-
-		return returnCode;
+		return (KeyCode)f.GetValue(null);
 	}
 
 	/// <summary>
@@ -56,7 +53,7 @@ public class KeyButton : MonoBehaviour {
 
 		FieldInfo f;
 
-		f = typeof(Controls).GetField(controlsName) as FieldInfo;
+		f = typeof(Controls).GetField(controlsName);
 
 		if(f == null) { print(controlsName + " does not exist!"); return; }
 		

@@ -102,8 +102,7 @@ public static class LevelBundleHelper
 
         using (StreamReader reader = new StreamReader(path))
         {
-            LevelBundle bundle = (LevelBundle)serializer.Deserialize(createXmlReader(reader));
-            return bundle;
+            return (LevelBundle)serializer.Deserialize(createXmlReader(reader));
         }
     }
 

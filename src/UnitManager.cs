@@ -103,11 +103,6 @@ public class UnitManager : MonoBehaviour {
 					yield return null;
 				}
 				else {
-					bool furtherIterate = false;
-					try {
-						furtherIterate = units[i].GetComponent<AI>().moveSlowlyTowardsFarTargets;
-					}
-					catch {}
 					// Fallback: with nothing in range, units that allow slow movement head for the
 					// nearest enemy beyond minAttackDistance, with no upper limit.
 					if (selected == null) {
