@@ -27,8 +27,8 @@ public class FlyCamera : MonoBehaviour {
 		{
 			rotX += Input.GetAxis("Mouse X") * cameraSensitivity * targetDeltaTime;
 			rotY += Input.GetAxis("Mouse Y") * cameraSensitivity * targetDeltaTime;
-			// Pitch is held between -90 and 90 degrees (cameraSensitivity happens to be 90).
-			rotY = Mathf.Clamp(rotY, -90, cameraSensitivity);
+			// Pitch is held between -90 and 90 degrees.
+			rotY = Mathf.Clamp(rotY, -90, 90);
 		}
 		
 		// Yaw is applied first and pitch second, so pitch turns about the already yawed axis and

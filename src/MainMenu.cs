@@ -97,9 +97,9 @@ public class MainMenu : MonoBehaviour
         string version = "";
         info.TryGetValue("VersionIndex", out version);
 
-        // The remote value is compared against the fixed index 1, and any higher number counts as
-        // a newer release.
-        bool newVersion = 1 < int.Parse(version);
+        // The remote value is compared against this build's versionIndex, and any higher number
+        // counts as a newer release.
+        bool newVersion = Version.versionIndex < int.Parse(version);
 
         // Hours and minutes are zero-padded by hand, so 9:05 shows as "09:05".
         releaseText.text = "Next Update: " + nextRelease.Day + " " + monthName(nextRelease.Month) + ", " + (nextRelease.Hour < 10 ? "0" + nextRelease.Hour : nextRelease.Hour.ToString()) + ":" + (nextRelease.Minute < 10 ? "0" + nextRelease.Minute : nextRelease.Minute.ToString());
@@ -167,8 +167,8 @@ public class MainMenu : MonoBehaviour
     /// </summary>
     Dictionary<string, string> getInfo(string source)
     {
-        Dictionary<string, string> r = new Dictionary<string, string>();
-        string s = source;
+        Dictionary<string, string> pairs = new Dictionary<string, string>();
+        string rest = source;
 
         while (true)
         {
@@ -176,29 +176,29 @@ public class MainMenu : MonoBehaviour
 
             // The -1 check comes before the marker's length is added, so a text that ends right
             // after a block stops here.
-            int currentPos = s.IndexOf(infoStart);
+            int currentPos = rest.IndexOf(infoStart);
             if (currentPos == -1)
                 break;
             currentPos += infoStart.Length;
 
-            int nextPos = s.IndexOf(infoStart, currentPos);
+            int nextPos = rest.IndexOf(infoStart, currentPos);
             if (nextPos == -1)
                 break;
 
-            string rStr = s.Substring(currentPos, Mathf.Abs(currentPos - nextPos));
+            string block = rest.Substring(currentPos, Mathf.Abs(currentPos - nextPos));
             // Removes any stray % characters from the key and value.
-            rStr = rStr.Replace("%", string.Empty);
+            block = block.Replace("%", string.Empty);
 
-            if (rStr.IndexOf("=") == -1) break;
-            string key = rStr.Remove(rStr.IndexOf("="));
-            rStr = rStr.Substring(rStr.IndexOf("=") + 1);
-            r.Add(key, rStr);
+            if (block.IndexOf("=") == -1) break;
+            string key = block.Remove(block.IndexOf("="));
+            block = block.Substring(block.IndexOf("=") + 1);
+            pairs.Add(key, block);
             // Goes past the closing marker, so each marker closes one pair rather than also
             // opening the next.
-            s = s.Substring(nextPos + infoStart.Length);
+            rest = rest.Substring(nextPos + infoStart.Length);
         }
 
-        return r;
+        return pairs;
     }
 
     public void showGameModeSelectionPanel()

@@ -33,7 +33,7 @@ public class RandomEnvironmentGenerator : MonoBehaviour
     /// </summary>
     public const int size = 100;
     public const float scale = 242.1f;
-    public const float amplitude = 1.0f + 2.0f;
+    public const float amplitude = 3.0f;
     public readonly Vector3 planeScale = new Vector3(3, 1, 3);
 
     [HideInInspector]
@@ -260,14 +260,14 @@ public class RandomEnvironmentGenerator : MonoBehaviour
 		// 1000 gives chunks of 1000 and 1000, and the remaining 500 becomes the last chunk.
 		while (combineInstances.Count > combinedMeshSplitLimit)
 		{
-			int z = 0;
+			int taken = 0;
 			List<CombineInstance> newSplitCombineInstances = new List<CombineInstance>();
 			for (int i = combineInstances.Count - 1; i >= 0; i--)
 			{
 				newSplitCombineInstances.Add(combineInstances[i]);
 				combineInstances.RemoveAt(i);
-				z++;
-				if (z == combinedMeshSplitLimit)
+				taken++;
+				if (taken == combinedMeshSplitLimit)
 				{
 					break;
 				}
@@ -361,9 +361,9 @@ public class RandomEnvironmentGenerator : MonoBehaviour
         {
             EnvironmentObject tree = treeList[UnityEngine.Random.Range(0, treeList.Count)];
             GameObject prefab = Instantiate(tree.prefab);
-            float x = UnityEngine.Random.Range(0f, 100f * planeScale.x); //world width
+            float x = UnityEngine.Random.Range(0f, size * planeScale.x); //world width
             float y = 0;
-            float z = UnityEngine.Random.Range(0f, 100f * planeScale.z); //world height
+            float z = UnityEngine.Random.Range(0f, size * planeScale.z); //world height
             if (flat)
             {
                 // The object is raised by half its renderer height so it rests on the ground,
